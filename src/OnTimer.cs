@@ -1,0 +1,7 @@
+/**
+ OnTimer
+
+ Delegate functions call back that can be used when countdown is over.
+*/
+
+public delegate void OnTimer();

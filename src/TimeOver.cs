@@ -1,0 +1,7 @@
+/**
+ TimeOver
+
+ Delegate functions call back that can be used when countdown is over.
+*/
+
+public delegate void TimeOver();
