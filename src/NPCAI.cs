@@ -90,6 +90,10 @@ public partial class NPCAI : MonoBehaviour
 		fsm.Update();
 	}
 
+	private enum NPCMessageType
+	{
+	}
+
 	private struct NPCMessage
 	{
 		public NPCMessageType type;

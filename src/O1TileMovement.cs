@@ -1,14 +1,5 @@
 using UnityEngine;
 
-[System.Serializable]
-public enum O1TileState
-{
-	AtEase = 0,
-	Dragged,
-	Returning,
-	Asigned,
-}
-
 public class O1TileMovement : MonoBehaviour
 {
 	// Configurable variables

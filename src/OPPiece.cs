@@ -101,7 +101,7 @@ public class OPPiece : MonoBehaviour {
 		if (miniGameManager.IsStopped()) {
 			return;
 		}
-		if (operacionesLogic.gameState != GameState.PLAYING) {
+		if (operacionesLogic.gameState != OPGameState.Playing) {
 			return;
 		}
 
@@ -130,7 +130,7 @@ public class OPPiece : MonoBehaviour {
 		if (miniGameManager.IsStopped()) {
 			return;
 		}
-		if (operacionesLogic.gameState != GameState.PLAYING) {
+		if (operacionesLogic.gameState != OPGameState.Playing) {
 			return;
 		}
 
@@ -156,7 +156,7 @@ public class OPPiece : MonoBehaviour {
 		if (miniGameManager.IsStopped()) {
 			return;
 		}
-		if (operacionesLogic.gameState != GameState.PLAYING) {
+		if (operacionesLogic.gameState != OPGameState.Playing) {
 			return;
 		}
 

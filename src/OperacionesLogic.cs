@@ -2,32 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-[System.Serializable]
-public enum OPGameState
-{
-	Playing      = 1,
-	ChallengeFinished,  
-}
-
-[System.Serializable]
-public enum OPOps
-{
-	None = 0,
-	Add,
-	Subtract,
-	Multiply,
-}
-
-[System.Serializable]
-public class OPChallenge
-{
-	public int numEquations;
-	public int numOperations;
-	public bool singleDigit;
-	public bool withMultiply;
-	public int extraTime;
-}
-
 public class OperacionesLogic : MonoBehaviour
 {
 	// Configurable variables

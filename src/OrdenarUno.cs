@@ -2,13 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 [System.Serializable]
-public enum O1GameState
-{
-	Playing      = 1,
-	ChallengeFinished,  
-}
-
-[System.Serializable]
 public class O1Challenge
 {
 	public O1ChallengeType challengeType;

@@ -90,7 +90,7 @@ public class TCPiece					:MonoBehaviour
 		{
 			return;
 		}
-		if (this.twoColumnsLogic.gameState != TCState.Idle)
+		if (this.twoColumnsLogic.gameState != TCGameState.Playing)
 		{
 			return;
 		}
@@ -117,7 +117,7 @@ public class TCPiece					:MonoBehaviour
 		{
 			return;
 		}
-		if (this.twoColumnsLogic.gameState != TCState.Idle)
+		if (this.twoColumnsLogic.gameState != TCGameState.Playing)
 		{
 			return;
 		}
@@ -145,7 +145,7 @@ public class TCPiece					:MonoBehaviour
 		{
 			return;
 		}
-		if (this.twoColumnsLogic.gameState != TCState.Idle)
+		if (this.twoColumnsLogic.gameState != TCGameState.Playing)
 		{
 			return;
 		}
