@@ -61,22 +61,10 @@ public static class Player
 	/// <summary>Presses and releases the mouse over a viewport point, where GUI elements are.</summary>
 	public static void ClickViewport(Vector3 viewport) { ClickScreen(new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f)); }
 
-	static void ClickScreen(Vector3 screen)
+	public static void ClickScreen(Vector3 screen)
 	{
 		Input.mousePosition = screen;
 		Input.SetMouseButton(true);
-		Run(0.1f);
-		Input.SetMouseButton(false);
-		Run(0.1f);
-	}
-
-	/// <summary>Drags with the mouse from one world point to another that the main camera sees.</summary>
-	public static void Drag(Vector3 from, Vector3 to)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(from);
-		Input.SetMouseButton(true);
-		Run(0.1f);
-		Input.mousePosition = Camera.main.WorldToScreenPoint(to);
 		Run(0.1f);
 		Input.SetMouseButton(false);
 		Run(0.1f);

@@ -21,7 +21,7 @@ public static class Scenes
 			tower = NumericTowerScreenPrefab();
 		});
 		Host.Scene(1, () => Hub(gameManager, jewel, button));
-		Host.Scene(2, () => NumericTowerScene(gameManager, tower));
+		Host.Scene(2, () => MiniGameScene(gameManager, tower));
 	}
 
 	public static GameObject Make(string name, Vector3 position, Transform parent)
@@ -247,8 +247,8 @@ public static class Scenes
 		Make("Stand1", new Vector3(6f, 0f, 10f), null);
 	}
 
-	/// <summary>Scene 2: the camera and MiniGameManagement with its welcome, game and game-over screens.</summary>
-	public static void NumericTowerScene(GameObject gameManager, GameObject tower)
+	/// <summary>A mini-game's scene: the camera and MiniGameManagement with its welcome, game and game-over screens.</summary>
+	public static void MiniGameScene(GameObject gameManager, GameObject gameScreen)
 	{
 		LevelManager(gameManager, null, Music.MiniGame);
 		GameObject cam = Make("MiniGameCamera", new Vector3(10f, 20f, -50f), null);
@@ -257,7 +257,7 @@ public static class Scenes
 		MiniGameManagement mgm = new GameObject("MiniGame").AddComponent<MiniGameManagement>();
 		mgm.destroyableId = 3;
 		mgm.levelPoints = new int[] { 25, 50, 100 };
-		mgm.myScreens = new GameObject[] { WelcomeScreen(1), tower, GameOverScreen() };
+		mgm.myScreens = new GameObject[] { WelcomeScreen(1), gameScreen, GameOverScreen() };
 	}
 
 	public static GUIText Text(string name, Vector3 viewport, Transform parent)
@@ -278,7 +278,6 @@ public static class Scenes
 		GameObject go = new GameObject("GameOverScreen");
 		go.AddComponent<GameOverScreenInfo>().gameOverText = Text("GameOverText", new Vector3(0.5f, 0.5f, 0f), go.transform);
 		go.AddComponent<WaitAndExitOnKeyPress>().continueMessage = Text("Continue", new Vector3(0.5f, 0.1f, 0f), go.transform).gameObject;
-		go.GetComponentInChildren<GUIText>();
 		return Host.Prefab(go);
 	}
 

@@ -64,7 +64,7 @@ namespace UnityEngine
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
 			if (!isKinematic) {
-				velocity += mode == ForceMode.Impulse || mode == ForceMode.Force ? force / mass : force;
+				velocity += force / mass;
 			}
 		}
 	}
@@ -294,7 +294,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		internal const int DefaultRaycastLayers = ~(1 << 2);
 		static readonly Vector3 defaultGravity = new Vector3(0f, -9.81f, 0f);
 		public static Vector3 gravity = defaultGravity;
 		static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();

@@ -11,7 +11,7 @@ namespace UnityEngine
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		internal static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			axis = axis.normalized;
 			float half = angle * Mathf.Deg2Rad * 0.5f;
@@ -25,7 +25,6 @@ namespace UnityEngine
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}
 
-		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
 		public Vector3 eulerAngles {
 			get {
@@ -43,7 +42,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Mathf.Repeat(ex * Mathf.Rad2Deg, 360f), Mathf.Repeat(ey * Mathf.Rad2Deg, 360f), Mathf.Repeat(ez * Mathf.Rad2Deg, 360f));
 			}
-			set { this = Euler(value); }
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -67,7 +65,7 @@ namespace UnityEngine
 		public override bool Equals(object other) { return other is Quaternion && this == (Quaternion)other; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 
-		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+		internal static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
 		public static Quaternion Inverse(Quaternion q)
 		{
@@ -173,7 +171,7 @@ namespace UnityEngine
 	{
 		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
-		public float this[int row, int column] {
+		internal float this[int row, int column] {
 			get {
 				switch (row * 4 + column) {
 					case 0: return m00; case 1: return m01; case 2: return m02; case 3: return m03;
@@ -216,11 +214,6 @@ namespace UnityEngine
 				}
 			}
 			return m;
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
 	}
 }
