@@ -132,10 +132,13 @@ namespace UnityEngine
 		/// <summary>
 		/// Calls the method of that name on every MonoBehaviour of this object, with the value or,
 		/// when it takes no parameter, without it; one that returns IEnumerator runs as a
-		/// coroutine.
+		/// coroutine. Inactive objects get no messages.
 		/// </summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
+			if (!activeInHierarchy) {
+				return;
+			}
 			bool received = false;
 			foreach (Component c in components.ToArray()) {
 				MonoBehaviour mb = c as MonoBehaviour;
