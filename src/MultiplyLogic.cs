@@ -272,7 +272,7 @@ public class MultiplyLogic : MonoBehaviour
 		if(numPieces % numCols != 0)
 			numRows++;
 
-		// Starts half the grid height above piecesPosition; rows then step upward.
+		// Starts half the grid height above piecesPosition; rows then step downward.
 		float y = piecesPosition.position.y + (numRows * pieceHeight + (numRows - 1) * piecesSpace) / 2.0f;
 		for(int cont = 0, r = 0; r < numRows && cont < numPieces; r++)
 		{
@@ -283,7 +283,7 @@ public class MultiplyLogic : MonoBehaviour
 				piece.Setup(x, y, 5.0f);
 				x += digitWidth + piecesSpace;
 			}
-			y += pieceHeight + piecesSpace;
+			y -= pieceHeight + piecesSpace;
 		}
 	}
 
@@ -368,13 +368,13 @@ public class MultiplyLogic : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns a random number with exactly len digits, e.g. len 3 gives 100 to 999; len 1 or less
-	/// still yields two digits.
+	/// Returns a random number with exactly len digits, e.g. len 3 gives 100 to 999 and len 1 gives
+	/// 1 to 9.
 	/// </summary>
 	private int RandomValue(int len)
 	{
-		int min = 10;
-		for(int cont = 2; cont < len; cont++)
+		int min = 1;
+		for(int cont = 1; cont < len; cont++)
 			min *= 10;
 		int max = min * 10;
 		return UnityEngine.Random.Range(min, max);
