@@ -159,8 +159,12 @@ public class O1PlacementMatLogic : MonoBehaviour
 		}
 		
 		int newPosition = ObtainTilePosition(pos);
-		// Tile ids follow the sorted order, so the new id must sit strictly between its
-		// neighbours; equal ids are refused.
+		// Tile ids follow the ascending order; a descending challenge reverses them. The new id
+		// must sit strictly between its neighbours; equal ids are refused.
+		if (ordenarUno.challenges[ordenarUno.activeChallenge].orderOption == O1OrderOption.Descending)
+		{
+			tileId = maxTiles - 1 - tileId;
+		}
 		if (newPosition > 0)
 		{
 			if (tileId <= tilesId[newPosition - 1])

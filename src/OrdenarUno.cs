@@ -123,7 +123,8 @@ public class OrdenarUno : MonoBehaviour
 	public float espera1 = 0.5f;
 	public float espera2 = 2.0f;
 
-	private int activeChallenge;
+	[System.NonSerialized]
+	public int activeChallenge;
 	private O1Token[] tokens;
 	private O1GameState gameState;
 
@@ -153,7 +154,7 @@ public class OrdenarUno : MonoBehaviour
 		int maxChallenges = challenges.Length - 1;
 		while (true)
 		{
-			int activeChallenge = numRounds / numRepeats;
+			activeChallenge = numRounds / numRepeats;
 			if (activeChallenge > maxChallenges)
 			{
 				activeChallenge = maxChallenges;
