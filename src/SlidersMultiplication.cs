@@ -344,11 +344,10 @@ public class SlidersMultiplication : MonoBehaviour {
             int acum = 0;
             // This is a weighted pick. Columns that appeared more often in correct rectangles are
             // more likely to be disabled. For example, with colCounts[3]=2, colCounts[5]=1 and a
-            // total of 3, rnd 2 stops at column 3. With rnd 0 the test passes at idx 1 whatever
-            // its count, so column 1 is picked.
+            // total of 3, rnd 0 and 1 stop at column 3 and rnd 2 at column 5.
             for (int idx = 1; idx <= 10; idx++) {
                 acum += colCounts[idx];
-                if (acum >= rnd) {
+                if (acum > rnd) {
                     // The HashSet drops repeated picks, so disabledCount is an upper bound, not an
                     // exact count.
                     disabledCols.Add(idx);
@@ -363,7 +362,7 @@ public class SlidersMultiplication : MonoBehaviour {
             int acum = 0;
             for (int idx = 1; idx <= 10; idx++) {
                 acum += rowCounts[idx];
-                if (acum >= rnd) {
+                if (acum > rnd) {
                     disabledRows.Add(idx);
                     break;
                 }
