@@ -61,7 +61,7 @@ public class Pinball : MonoBehaviour {
 	private int[] primes = new int[] {
 		11, 13, 17, 19,
 		23, 29, 31, 37,
-		43, 47, 53, 61,
+		41, 43, 47, 53, 59, 61,
 		67, 71, 73, 79,
 		83, 89, 97
 	};
