@@ -328,11 +328,11 @@ public class AvatarAnimation : MonoBehaviour {
 			AudioClip clip;
 			while (footsteps) {
 				audioSource.volume = 0.2f;
-				// step is never changed, so footstep1 is always the one chosen.
 				clip = step == 0 ? footstep1 : footstep2;
 				audioSource.clip = clip;
 				audioSource.pitch = 1.0f + Random.Range(0.0f, 0.5f);
 				audioSource.Play();
+				step = 1 - step;
 					
 				// A 0.5 second clip with factor 1.5 gives about 0.23 seconds between steps; a
 				// missing clip throws here.
