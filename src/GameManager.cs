@@ -544,7 +544,7 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	public void SetMusic(Music music) {
-		if (music == Music.None) {
+		if (music == Music.NoChange) {
 			return;
 		}
 		
