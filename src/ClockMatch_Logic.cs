@@ -226,10 +226,10 @@ public class ClockMatch_Logic: MonoBehaviour {
     for (int a = 0; a < datesAvailable.Length; a++) {
       int hour = GetNextHour();
       int min = 0;
-      // typeClock 1 shows whole hours, 2 quarter hours (0, 15, 30) and 3 five-minute steps (0 to
+      // typeClock 1 shows whole hours, 2 quarter hours (0, 15, 30, 45) and 3 five-minute steps (0 to
       // 55).
       if (currentChallenge.typeClock == 2) {
-        min = Random.Range(0, 3) * 15;
+        min = Random.Range(0, 4) * 15;
       } else if (currentChallenge.typeClock == 3) {
         min = Random.Range(0, 12) * 5;
       }
