@@ -170,11 +170,11 @@ public class ColumnsLogic : MonoBehaviour {
     int[] lengths = new int[10];
     int length = 0;
     for (int c = 0; c < numColumns; c++) {
-      // With Random.Range(1, maxSegmentSize) the drawn size never reaches the remaining space, so
-      // a remainder of at least 1 is always left.
+      // With Random.Range(1, maxSegmentSize) the drawn size never reaches the remaining space once
+      // it is over 1, and no segment is drawn from 1, so a remainder of at least 1 is always left.
       int numSegments = UnityEngine.Random.Range(1, maxNumSegments);
       int maxSegmentSize = size;
-      for (int s = 0; s < numSegments; s++) {
+      for (int s = 0; s < numSegments && maxSegmentSize > 1; s++) {
         int segmentSize = UnityEngine.Random.Range(1, maxSegmentSize);
         if (segmentSize > 9) {
           segmentSize = 9;
