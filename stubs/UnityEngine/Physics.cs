@@ -451,7 +451,7 @@ namespace UnityEngine
 					}
 					foreach (Collider other in colliders) {
 						Vector3 push;
-						if (other.isTrigger || other.transform.root == body.transform.root || !Penetration(mine, other, out push)) {
+						if (other.isTrigger || other.attachedRigidbody == body || !Penetration(mine, other, out push)) {
 							continue;
 						}
 						body.transform.position += push;
