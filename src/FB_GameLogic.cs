@@ -62,7 +62,10 @@ public class FB_GameLogic : MonoBehaviour
     void Start()
     {
         miniGameScreenInfo = GetComponent<MiniGameScreenInfo>();
+        miniGameScreenInfo.timeOver = TimeOver;
+        miniGameScreenInfo.InitTimer(totalTime);
         miniGameScreenInfo.ResetScore();
+        miniGameScreenInfo.StartTimer();
 
         // Level starts at 1, so challenges must hold at least one entry.
         currentChallenge = challenges[level - 1];
