@@ -235,7 +235,7 @@ public class FB_GameLogic : MonoBehaviour
     /// </summary>
     void markBall(int index)
     {
-        GameObject ball = Instantiate(availableBalls[index], new Vector3(-10, -10, 0),
+        GameObject ball = Instantiate(availableBalls[index], new Vector3(-10, 10, 0),
                                           Quaternion.identity) as GameObject;
         ball.transform.parent = this.transform;
         FB_Ball ball_ball = ball.GetComponent<FB_Ball>();
