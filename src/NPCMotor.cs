@@ -254,9 +254,8 @@ public class NPCMotor: MonoBehaviour
 
 		float prediction;
 
-		// Evade reuses the pursue settings rather than those in evade.
-		if (speed <= dist / pursue.maxPrediction)
-			prediction = pursue.maxPrediction;
+		if (speed <= dist / evade.maxPrediction)
+			prediction = evade.maxPrediction;
 		else
 			prediction = dist / speed;
 
@@ -265,7 +264,7 @@ public class NPCMotor: MonoBehaviour
 		diff = thisTransform.position - targetPos;
 		diff = Utils.ProjectOntoPlane(diff, Vector3.up);
 		diff.Normalize();
-		steering += diff * pursue.maxAcceleration;
+		steering += diff * evade.maxAcceleration;
 	}
 
 	private void SteerWander()
@@ -298,8 +297,7 @@ public class NPCMotor: MonoBehaviour
 		Vector3 dir = targetPosition - thisTransform.position;
 		dir = Utils.ProjectOntoPlane(dir, Vector3.up);	// needed because we use DistanceToPoint() above
 		dir.Normalize();
-		// Uses the seek acceleration, not followPath.maxAcceleration.
-		steering += dir * seek.maxAcceleration;
+		steering += dir * followPath.maxAcceleration;
 	}
 
 	private void SteerStop()
