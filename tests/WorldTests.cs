@@ -1,0 +1,271 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Object = UnityEngine.Object;
+
+public class WorldTests : GameTest
+{
+	const int NpcLayer = 10;
+	readonly ITestOutputHelper log;
+	public WorldTests(ITestOutputHelper log) { this.log = log; }
+
+	/// <summary>The example hub with more of the editor's objects in scene 1.</summary>
+	static GameManager Hub(Action extras)
+	{
+		Scenes.Register();
+		GameObject gm = null, jewel = null, button = null;
+		Host.Build(() => {
+			gm = Scenes.GameManagerPrefab();
+			jewel = Scenes.JewelPrefab();
+			button = Host.Prefab(Scenes.Make("ActionButton", new Vector3(0.1f, 0.1f, 1f), null));
+			button.transform.localScale = new Vector3(0.2f, 0.1f, 1f);
+			button.AddComponent<GUITexture>();
+			button.AddComponent<GUIActionButton>();
+		});
+		Host.Scene(1, () => { Scenes.Hub(gm, jewel, button); extras(); });
+		Host.Load(1);
+		Assert.True(Player.RunUntil(() => GameObject.Find("Avatar") != null, 2f));
+		return GameObject.Find("_GameManager").GetComponent<GameManager>();
+	}
+
+	static Transform Markers(string name, params Vector3[] points)
+	{
+		Transform root = Scenes.Make(name, points[0], null).transform;
+		for (int i = 0; i < points.Length; i++) {
+			Scenes.Make(i.ToString(), points[i], root);
+		}
+		return root;
+	}
+
+	/// <summary>An NPC as its prefab is saved: controller and sensor on the root, a touchable body, the animated model.</summary>
+	static NPCMotor Npc(Vector3 at, SteeringPath path, float height)
+	{
+		GameObject go = Scenes.Make("NPC", at, null);
+		go.layer = NpcLayer;
+		CharacterController cc = go.AddComponent<CharacterController>();
+		cc.center = new Vector3(0f, height / 2f, 0f);
+		cc.radius = 0.4f;
+		cc.height = height;
+		go.AddComponent<AudioSource>();
+		go.AddComponent<NPCSensor>();
+		GameObject model = Scenes.Make("Model", at, go.transform);
+		Animation animation = model.AddComponent<Animation>();
+		foreach (string clip in new string[] { "walk", "idle", "surprised" }) {
+			animation.AddClip(clip, 0.5f);
+		}
+		GameObject body = Scenes.Make("Body", at, go.transform);
+		body.tag = "Touchable";
+		Scenes.Box(body, new Vector3(1.2f, height, 1.2f), false).center = cc.center;
+		body.AddComponent<NPCSensor>();
+		NPCMotor m = go.AddComponent<NPCMotor>();
+		m.seek = new SteerSeekFlee();
+		m.seek.maxAcceleration = 0f;	// it never seeks: patrols follow its path
+		m.flee = new SteerSeekFlee();
+		m.arrive = new SteerSeekArrive();
+		m.pursue = new SteerPursueEvade();
+		m.evade = new SteerPursueEvade();
+		m.wander = new SteerWander();
+		m.followPath = new SteerFollowPath();
+		m.followPath.path = path;
+		m.ram = new SteerRam();
+		m.hit = new Hit();
+		m.hit.hitImpulse = new Vector3(0f, 4f, 6f);
+		m.hit.impulseTime = 0.3f;
+		m.hit.damage = 1;
+		m.jewelPrefab = Scenes.JewelPrefab();
+		m.deathPrefab = Host.Prefab(new GameObject("Tornado"));
+		go.AddComponent<NPCAI>();
+		NPCAnimation a = go.AddComponent<NPCAnimation>();
+		a.npc = model;
+		a.footstep1 = Scenes.Sound("step1");
+		a.footstep2 = Scenes.Sound("step2");
+		a.surprised = Scenes.Sound("surprised");
+		return m;
+	}
+
+	static string State(NPCAI ai)
+	{
+		object fsm = typeof(NPCAI).GetField("fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai);
+		object s = fsm.GetType().GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fsm);
+		return s == null ? "-" : s.GetType().Name;
+	}
+
+	static float Flat(Component a, Component b) { Vector3 d = a.transform.position - b.transform.position; d.y = 0f; return d.magnitude; }
+
+	[Fact]
+	public void NpcPatrolsSpotsAndRamsTheAvatarThenWalksBackToItsPathOnLeavingItsZone()
+	{
+		NPCMotor npc = null;
+		Hub(() => {
+			SteeringPath path = Markers("Path", new Vector3(-12f, 0f, -4f), new Vector3(-12f, 0f, 4f), new Vector3(-20f, 0f, 4f), new Vector3(-20f, 0f, -4f)).gameObject.AddComponent<SteeringPath>();
+			npc = Npc(new Vector3(-12f, 0f, -4f), path, 1.2f);
+			GameObject zone = Scenes.Make("NPCZone", new Vector3(-12f, 1f, 0f), null);
+			Scenes.Box(zone, new Vector3(24f, 4f, 16f), true);
+			zone.AddComponent<NPCZone>().activeObjects = 1 << NpcLayer;
+		});
+		Transform avatar = GameObject.Find("Avatar").transform;
+		Animation anim = npc.transform.Find("Model").gameObject.animation;
+		HUD hud = Find<HUD>();
+		float minX = 0f, maxX = -100f;
+		Player.watch = () => { minX = Mathf.Min(minX, npc.transform.position.x); maxX = Mathf.Max(maxX, npc.transform.position.x); };
+		Player.Run(8f);
+		// Out of sight the NPC walks its square loop, with footsteps.
+		Assert.True(minX < -19f && maxX > -13f && maxX < -11f, minX + " " + maxX);
+		Assert.True(anim.IsPlaying("walk"));
+		Assert.Contains(AudioSource.played, c => c.name == "step2");
+		Assert.DoesNotContain(AudioSource.played, c => c.name == "surprised");
+
+		// The player steps left, into the NPC's zone; coming round its loop it sees the avatar.
+		Input.SetAxis("Horizontal", -1f);
+		Player.Run(0.6f);
+		Input.SetAxis("Horizontal", 0f);
+		Player.watch = null;
+		Assert.True(Player.RunUntil(() => anim.IsPlaying("surprised"), 20f));
+		Assert.Contains(AudioSource.played, c => c.name == "surprised");
+		float spotted = Flat(npc, avatar);
+		// It chases, stops near the avatar with its legs racing, then charges into it.
+		Assert.True(Player.RunUntil(() => anim["walk"].speed == 3f, 6f));
+		Assert.True(Flat(npc, avatar) < Mathf.Min(spotted, 5f));
+		Vector3 stop = npc.transform.position;
+		Player.Run(0.5f);
+		Assert.True(Vector3.Distance(stop, npc.transform.position) < 0.01f);
+		Assert.Equal(4, Player.Quadrants(hud.health));
+		Assert.True(Player.RunUntil(() => Player.Quadrants(hud.health) == 3, 1.5f));
+
+		// The charge takes it out of its zone: it walks back to its loop.
+		Assert.True(npc.transform.position.x > -2f);
+		Assert.True(Player.RunUntil(() => npc.transform.position.x < -11.5f, 10f));
+		Assert.True(anim.IsPlaying("walk") && anim["walk"].speed == 1f);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void NpcDiesStompedOrPunchedLeavingItsDeathEffectAndAJewel(bool stomp)
+	{
+		NPCMotor npc = null;
+		Hub(() => {
+			SteeringPath path = Markers("Path", new Vector3(0f, 0f, 11f), new Vector3(0f, 0f, 5f)).gameObject.AddComponent<SteeringPath>();
+			npc = Npc(path.transform.position, path, 1.2f);
+			npc.GetComponent<NPCAI>().timeBeforeRam = stomp ? 2.5f : 3f;
+			// A wall behind the avatar stops a charge right below it.
+			Scenes.Box(Scenes.Make("Wall", new Vector3(0f, 1.5f, -1f), null), new Vector3(6f, 3f, 1f), false);
+		});
+		Transform avatar = GameObject.Find("Avatar").transform;
+		Animation anim = npc.transform.Find("Model").gameObject.animation;
+		NPCAI ai = npc.GetComponent<NPCAI>();
+		GameManager gm = Find<GameManager>();
+		string last = "";
+		Player.watch = () => {
+			string s = (npc ? State(ai) : "dead") + " hp" + gm.GetAvatarHealth();
+			if (s != last) { log.WriteLine(Time.time.ToString("0.00") + " " + s + " npc " + (npc ? npc.transform.position.ToString() : "") + " av " + avatar.transform.position); last = s; }
+		};
+		if (stomp) {
+			// The NPC stops before its charge: the player waits a moment and jumps high.
+			Assert.True(Player.RunUntil(() => anim["walk"].speed == 3f, 8f));
+			Player.Run(0.4f);
+			Input.SetButton("Jump", true);
+			Player.Run(0.3f);
+			Input.SetButton("Jump", false);
+		} else {
+			Assert.True(Player.RunUntil(() => Flat(npc, avatar) < 2.2f, 8f));
+			Input.SetButton("Punch", true);
+			Player.Run(0.1f);
+			Input.SetButton("Punch", false);
+		}
+		Assert.True(Player.RunUntil(() => npc == null, 2f));
+		// Its death effect stands where it died, under or in front of the avatar, and it throws a jewel.
+		Assert.True(Flat(GameObject.Find("Tornado(Clone)").transform, avatar) < (stomp ? 0.6f : 2.2f));
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(Jewel)).Length);
+		Assert.Equal(4, Player.Quadrants(Find<HUD>().health));
+	}
+
+	/// <summary>In level 2, past the welcome screen: stacks block 1 to the goal, waits for the game over and goes back to the hub.</summary>
+	static void WinNumericTower()
+	{
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == 2, 5f));
+		Player.Run(0.5f);
+		Input.PressKey(KeyCode.X);
+		Player.Run(0.5f);
+		foreach (Click block in (Click[])Object.FindObjectsOfType(typeof(Click))) {
+			if (block.valorBloque == 1 && block.logic != null) {
+				Player.Click(block.transform.position);
+				break;
+			}
+		}
+		Assert.True(Player.RunUntil(() => Object.FindObjectsOfType(typeof(GameOverScreenInfo)).Length > 0, 60f));
+		Player.Run(1f);
+		Input.PressKey(KeyCode.X);
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == 1 && GameObject.Find("Avatar") != null, 5f));
+		Assert.True(Player.RunUntil(() => Player.Digits(Find<HUD>().videogames) == "1", 3f));
+	}
+
+	static int Count(Type t) { return Object.FindObjectsOfType(t).Length; }
+
+	[Fact]
+	public void ActionZoneOffersButtonAndArrowThatEnterTheMiniGameWhoseFirstWinLeavesItsStandInTheHub()
+	{
+		Projector projector = null;
+		Hub(() => {
+			MiniGameActionZone zone = Find<MiniGameActionZone>();
+			GameObject arrow = Host.Prefab(new GameObject("Arrow"));
+			Scenes.Box(arrow, new Vector3(1f, 1f, 1f), false);
+			arrow.AddComponent<ArrowButton>();
+			arrow.AddComponent<ArrowAnimation>();
+			zone.arrowPrefab = arrow;
+			zone.arrowLocation = Scenes.Make("ArrowLocation", new Vector3(0f, 3f, 10f), zone.transform).transform;
+			zone.projector = projector = Scenes.Make("Projector", new Vector3(0f, 3f, 8f), zone.transform).AddComponent<Projector>();
+		});
+		Player.Run(0.1f);
+		Assert.False(projector.enabled);
+		// Walking in shows the button, growing from nothing, the arrow over the machine and the projector.
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Player.RunUntil(() => Count(typeof(GUIActionButton)) == 1, 10f));
+		Input.SetAxis("Vertical", 0f);
+		Assert.Equal(Vector3.zero, Find<GUIActionButton>().transform.localScale);
+		Player.Run(0.5f);
+		Assert.Equal(new Vector3(0.2f, 0.1f, 1f), Find<GUIActionButton>().transform.localScale);
+		Assert.True(Vector3.Distance(Find<ArrowButton>().transform.position, new Vector3(0f, 3f, 10f)) <= 0.2f);
+		Assert.True(projector.enabled);
+		// Walking out takes them away; back in, the player clicks the arrow.
+		Input.SetAxis("Vertical", -1f);
+		Assert.True(Player.RunUntil(() => Count(typeof(GUIActionButton)) + Count(typeof(ArrowButton)) == 0, 5f));
+		Assert.False(projector.enabled);
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Player.RunUntil(() => Count(typeof(ArrowButton)) == 1, 5f));
+		Input.SetAxis("Vertical", 0f);
+		Player.Run(0.3f);
+		Player.Click(Find<ArrowButton>().transform.position);
+		WinNumericTower();
+		Assert.Null(GameObject.Find("NumericTowerMachine"));
+		Assert.Equal(new Vector3(6f, 0f, 10f), GameObject.Find("Stand(Clone)").transform.position);
+		log.WriteLine(string.Join(" | ", Application.calls.ConvertAll(c => c.name + "(" + string.Join(",", c.args) + ")")));
+	}
+
+	[Fact]
+	public void SaveAfterTheFirstWinRestoresCountersStandAndDestroyedMachine()
+	{
+		StartHub();
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Player.RunUntil(() => Count(typeof(GUIActionButton)) == 1, 10f));
+		Input.SetAxis("Vertical", 0f);
+		Player.Run(0.3f);
+		Player.ClickViewport(Find<GUIActionButton>().transform.position);
+		WinNumericTower();
+		PageCall saved = Application.calls.FindLast(c => c.name == "SaveInfo");
+		Assert.Equal(Player.id, saved.args[0]);
+
+		// A new visit: the page answers GetInitialInfo with that save.
+		Player.Reset();
+		Player.save = (string)saved.args[1];
+		StartHub();
+		Player.Run(0.5f);
+		HUD hud = Find<HUD>();
+		Assert.Equal("1", Player.Digits(hud.jewels));
+		Assert.Equal("1", Player.Digits(hud.videogames));
+		Assert.Null(GameObject.Find("NumericTowerMachine"));
+		Assert.Equal(new Vector3(6f, 0f, 10f), GameObject.Find("Stand(Clone)").transform.position);
+	}
+}
