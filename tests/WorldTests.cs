@@ -268,4 +268,105 @@ public class WorldTests : GameTest
 		Assert.Null(GameObject.Find("NumericTowerMachine"));
 		Assert.Equal(new Vector3(6f, 0f, 10f), GameObject.Find("Stand(Clone)").transform.position);
 	}
+
+	static T Add<T>(string name, Vector3 at) where T : Component { return Scenes.Make(name, at, null).AddComponent<T>(); }
+
+	static Vector3 Forward(Component c) { return c.transform.TransformDirection(Vector3.forward); }
+
+	[Fact]
+	public void MoversFollowTheirPathsWanderInTheirPenChainAndTurn()
+	{
+		SimplePathFollower bus = null;
+		TrivialPathFollower boat = null;
+		Wanderer critter = null;
+		Worm worm = null;
+		VerticalPlatform lift = null;
+		Rotator fan = null;
+		WaterMill mill = null;
+		Hub(() => {
+			SimplePath route = Markers("Route", new Vector3(10f, 0f, -10f), new Vector3(10f, 0f, -4f), new Vector3(16f, 0f, -4f)).gameObject.AddComponent<SimplePath>();
+			route.pathType = SimplePath.Type.PingPong;
+			bus = Add<SimplePathFollower>("Bus", Vector3.zero);
+			bus.path = route;
+			SimplePath ring = Markers("Ring", new Vector3(-10f, 1f, -10f), new Vector3(-4f, 1f, -10f), new Vector3(-7f, 1f, -6f)).gameObject.AddComponent<SimplePath>();
+			boat = Add<TrivialPathFollower>("Boat", Vector3.zero);
+			boat.path = ring;
+			boat.startWaypoint = 1;
+			// A pen of four walls.
+			for (int i = 0; i < 4; i++) {
+				float d = i % 2 == 0 ? 4.5f : -4.5f;
+				Scenes.Box(Scenes.Make("Wall" + i, new Vector3(20f + (i < 2 ? 0f : d), 1f, 10f + (i < 2 ? d : 0f)), null), i < 2 ? new Vector3(10f, 2f, 1f) : new Vector3(1f, 2f, 10f), false);
+			}
+			critter = Add<Wanderer>("Critter", new Vector3(20f, 0f, 10f));
+			critter.obstacles = 1;
+			critter.maxRot = 180f;
+			critter.sensorObject = Scenes.Make("Shell", critter.transform.position, critter.transform);
+			Scenes.Box(critter.sensorObject, new Vector3(1f, 1f, 1f), false).center = new Vector3(0f, 0.5f, 0f);
+			critter.sensorObject.tag = "Touchable";
+			worm = Add<Worm>("Worm", new Vector3(10f, 0f, -10f));
+			worm.target = bus.transform;
+			GameObject segment = Host.Prefab(new GameObject("Segment"));
+			Scenes.Make("Target", new Vector3(0f, 0f, -1f), segment.transform);
+			worm.segments = new WormSegment[] { new WormSegment() };
+			worm.segments[0].prefab = segment.transform;
+			worm.segments[0].count = 3;
+			lift = Add<VerticalPlatform>("Lift", new Vector3(20f, 0f, -10f));
+			lift.high = 3f;
+			lift.speed = 0.5f;
+			lift.changeDelay = 0.5f;
+			fan = Add<Rotator>("Fan", new Vector3(-20f, 3f, 0f));
+			fan.axis = Vector3.right;
+			mill = Add<WaterMill>("Mill", new Vector3(-20f, 1f, 10f));
+			mill.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+		});
+		Transform[] ring = new Transform[3];
+		for (int k = 0; k < 3; k++) {
+			ring[k] = GameObject.Find("Ring/" + k).transform;
+		}
+		string visits = "";
+		float minY = 10f, maxY = -10f, walked = 0f;
+		Vector3 was = critter.transform.position;
+		Player.watch = () => {
+			minY = Mathf.Min(minY, lift.transform.position.y);
+			maxY = Mathf.Max(maxY, lift.transform.position.y);
+			for (int k = 0; k < 3; k++) {
+				if (Vector3.Distance(boat.transform.position, ring[k].position) < 0.01f && !visits.EndsWith(k.ToString())) {
+					visits += k;
+				}
+			}
+			Vector3 p = critter.transform.position;
+			Assert.True(Mathf.Abs(p.x - 20f) < 4f && Mathf.Abs(p.z - 10f) < 4f, "out of the pen at " + p);
+			walked += Vector3.Distance(p, was);
+			was = p;
+		};
+		Quaternion fan0 = fan.transform.rotation, mill0 = mill.transform.rotation;
+		Player.Run(2f);
+		// Rotator: 30 degrees a second about its own x axis; the mill 15 about its tilted up.
+		Assert.InRange(Quaternion.Angle(fan0, fan.transform.rotation), 59f, 61.5f);
+		Assert.Equal(0f, Forward(fan).x, 3);
+		Assert.InRange(Quaternion.Angle(mill0, mill.transform.rotation), 29.5f, 31f);
+		Assert.True(Vector3.Distance(mill.transform.TransformDirection(Vector3.up), new Vector3(-1f, 0f, 0f)) < 0.001f);
+		// The bus runs its ping-pong route A B C B A, turning at each stop; the worm follows it.
+		Assert.True(Player.RunUntil(() => Vector3.Distance(bus.transform.position, new Vector3(16f, 0f, -4f)) < 0.01f, 6f));
+		Assert.True(Vector3.Distance(Forward(bus), new Vector3(1f, 0f, 0f)) < 0.01f);
+		Player.Run(1.5f);
+		Assert.True(bus.transform.position.x < 15f && Vector3.Distance(Forward(bus), new Vector3(-1f, 0f, 0f)) < 0.01f);
+		Transform[] segments = new Transform[3];
+		int n = 0;
+		foreach (Transform t in (Transform[])Object.FindObjectsOfType(typeof(Transform))) {
+			if (t.name == "Segment(Clone)") {
+				segments[n++] = t;
+			}
+		}
+		Assert.True(Vector3.Distance(segments[0].position, bus.transform.position) < 0.1f);
+		for (int k = 1; k < 3; k++) {
+			Assert.InRange(Vector3.Distance(segments[k].position, segments[k - 1].position), 0.9f, 1.1f);
+		}
+		Player.Run(5f);
+		// The boat loops its ring on from waypoint 1; the lift travels between its heights; the critter roams its pen.
+		Assert.StartsWith("2012", visits);
+		Assert.True(minY < 0.01f && maxY > 2.99f && maxY < 3.01f);
+		Assert.True(walked > 10f, "walked " + walked);
+		Assert.NotNull(critter.sensorObject.GetComponent<WandererSensor>());
+	}
 }
