@@ -369,4 +369,87 @@ public class WorldTests : GameTest
 		Assert.True(walked > 10f, "walked " + walked);
 		Assert.NotNull(critter.sensorObject.GetComponent<WandererSensor>());
 	}
+
+	[Fact]
+	public void GuideTalksButtonRaisesABridgeForAWhileRaftDipsAndSpinZoneLaunchesIntoACrate()
+	{
+		InfoChimpZone chimpZone = null;
+		PushDownButton button = null;
+		Rigidbody raft = null;
+		SpinTarget crate = null;
+		Hub(() => {
+			GameObject.Find("Respawn").transform.position = new Vector3(15f, 0.1f, -25f);
+			chimpZone = Add<InfoChimpZone>("ChimpZone", new Vector3(15f, 1f, -20f));
+			Scenes.Box(chimpZone.gameObject, new Vector3(3f, 2f, 4f), true);
+			chimpZone.chimp = Scenes.Make("Chimp", new Vector3(17.5f, 0f, -19f), null);
+			chimpZone.chimp.AddComponent<Animation>().AddClip("talking", 1f);
+			chimpZone.projector = Scenes.Make("Projector", new Vector3(15f, 3f, -20f), chimpZone.transform).AddComponent<Projector>();
+			button = Add<PushDownButton>("Button", new Vector3(15f, 0.1f, -15f));
+			Scenes.Box(button.gameObject, new Vector3(1.5f, 0.2f, 1.5f), false);
+			button.gameObject.AddComponent<AudioSource>();
+			button.ticksSound = Scenes.Sound("ticks");
+			button.downTime = 5f;
+			button.warnTime = 2f;
+			MeshPushDownTarget bridge = Add<MeshPushDownTarget>("BridgePlace", new Vector3(20f, 0f, -15f));
+			bridge.meshPrefab = Host.Prefab(new GameObject("Bridge"));
+			Scenes.Quad("Planks", bridge.meshPrefab.transform);
+			button.target = bridge;
+			raft = Add<Rigidbody>("Raft", new Vector3(15f, 0.2f, -11f));
+			raft.useGravity = false;
+			Scenes.Box(raft.gameObject, new Vector3(2f, 0.2f, 2f), false);
+			raft.gameObject.AddComponent<PushDownToForce>();
+			SpinZone spin = Add<SpinZone>("SpinZone", new Vector3(15f, 1f, -6f));
+			spin.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+			Scenes.Box(spin.gameObject, new Vector3(2f, 2f, 1f), true);
+			spin.spin = new SpinInfo();
+			spin.spin.speed = 10f;
+			crate = Add<SpinTarget>("Crate", new Vector3(15f, 4f, -4.6f));
+			Scenes.Box(crate.gameObject, new Vector3(1f, 1f, 1f), false);
+			crate.explosionPrefab = Host.Prefab(new GameObject("Explosion"));
+			Scenes.Box(Scenes.Make("MoreGround", new Vector3(0f, -0.5f, 50f), null), new Vector3(60f, 1f, 40f), false);
+		});
+		Transform avatar = GameObject.Find("Avatar").transform;
+		Transform chimp = chimpZone.chimp.transform;
+		Animation talk = chimp.gameObject.animation;
+		Input.SetAxis("Vertical", 1f);
+		// The guide talks and turns to the player while the avatar is in its zone.
+		Assert.True(Player.RunUntil(() => talk.IsPlaying("talking"), 3f));
+		Assert.True(chimpZone.projector.enabled);
+		Input.SetAxis("Vertical", 0f);
+		Player.Run(1f);
+		Vector3 toAvatar = avatar.position - chimp.position;
+		toAvatar.y = 0f;
+		Assert.True(Vector3.Dot(Forward(chimp), toAvatar.normalized) > 0.99f);
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Player.RunUntil(() => talk.IsPlaying("idle"), 3f));
+		Assert.False(chimpZone.projector.enabled);
+		// Stepping on the button sinks it, raises the bridge and starts the ticking.
+		Assert.True(Player.RunUntil(() => button.transform.position.y < 0f, 2f));
+		// A jump onto the floating raft pushes it down.
+		Assert.True(Player.RunUntil(() => avatar.position.z > -14.3f, 2f));
+		Input.SetButton("Jump", true);
+		Player.Run(0.1f);
+		Input.SetButton("Jump", false);
+		Assert.Equal(0.1f - button.pushDistance, button.transform.position.y, 4);
+		Transform bridge = GameObject.Find("Bridge(Clone)").transform;
+		Assert.Equal(new Vector3(20f, 0f, -15f), bridge.position);
+		Assert.True(button.audio.isPlaying && button.audio.clip.name == "ticks");
+		Assert.True(Player.RunUntil(() => raft.transform.position.y < 0.11f, 2f));
+		// The spin zone throws the avatar up its slope, through the crate.
+		Vector3 cratePlace = crate.transform.position;
+		Assert.True(Player.RunUntil(() => crate == null, 3f));
+		Input.SetAxis("Vertical", 0f);
+		Assert.True(avatar.position.y > 3f);
+		Assert.Equal(cratePlace, GameObject.Find("Explosion(Clone)").transform.position);
+		Assert.Contains(AudioSource.played, c => c.name == "spin");
+		// In its last seconds the bridge flashes; then it goes and the button comes back up, silent.
+		Material planks = bridge.GetComponentInChildren<MeshRenderer>().material;
+		string alphas = "";
+		Player.watch = () => { if (bridge != null && !alphas.EndsWith(planks.color.a + " ")) { alphas += planks.color.a + " "; } };
+		Assert.True(Player.RunUntil(() => button.transform.position.y > 0.09f, 5f));
+		Assert.StartsWith("1 0.5 1 0.5 ", alphas);
+		Assert.Null(GameObject.Find("Bridge(Clone)"));
+		Assert.False(button.audio.isPlaying);
+		Assert.True(Quaternion.Angle(chimp.rotation, Quaternion.identity) < 1f);
+	}
 }
