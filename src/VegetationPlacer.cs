@@ -23,12 +23,11 @@ public class VegetationPlacer : MonoBehaviour
         float xTileSize = xSize / xCount;
         float zTileSize = zSize / zCount;
 
-        // x and z are tile positions starting at the lower corner, so tiles centred on them extend
-        // half a tile past the area's edge.
-        float x = -xSize / 2f;
+        // x and z are the centres of the tiles, starting half a tile in from the lower corner.
+        float x = (xTileSize - xSize) / 2f;
         for (int xIndex = 0; xIndex < xCount; xIndex++)
         {
-            float z = -zSize / 2f;
+            float z = (zTileSize - zSize) / 2f;
             for (int zIndex = 0; zIndex < zCount; zIndex++)
             {
                 Vegetation vegetation = Instantiate(
