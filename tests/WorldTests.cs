@@ -452,4 +452,89 @@ public class WorldTests : GameTest
 		Assert.False(button.audio.isPlaying);
 		Assert.True(Quaternion.Angle(chimp.rotation, Quaternion.identity) < 1f);
 	}
+
+	[Fact]
+	public void DecorationsScrollTurnAndCycleTheirPicturesAndPlantsGrowInTheirAreaShadedUnderCover()
+	{
+		Renderer river = null, swirl = null;
+		Material lava = Scenes.Art("lava");
+		MeshRenderer[] screens = new MeshRenderer[3];
+		SlideShow show = null;
+		Texture2D[] slides = { new Texture2D(8, 8), new Texture2D(8, 8), new Texture2D(8, 8) };
+		ArrowAnimation arrow = null;
+		Hub(() => {
+			river = Scenes.Quad("River", null).GetComponent<MeshRenderer>();
+			river.gameObject.AddComponent<RiverFlow>();
+			Add<VolcanoLavaFlow>("Volcano", Vector3.zero).material = lava;
+			swirl = Scenes.Quad("Swirl", null).GetComponent<MeshRenderer>();
+			swirl.gameObject.AddComponent<RotateTexture>();
+			Videoscreen tv = Add<Videoscreen>("TV", Vector3.zero);
+			for (int i = 0; i < 3; i++) {
+				screens[i] = Scenes.Quad("Screen" + i, tv.transform).GetComponent<MeshRenderer>();
+			}
+			tv.screens = screens;
+			show = Scenes.Quad("Slides", null).AddComponent<SlideShow>();
+			show.slides = slides;
+			arrow = Add<ArrowAnimation>("Arrow", new Vector3(5f, 2f, 5f));
+			LayerMask.SetLayerName(11, "Cover");
+			GameObject cover = Scenes.Make("Cover", new Vector3(-20f, 1.5f, -15f), null);
+			cover.layer = 11;
+			Scenes.Box(cover, new Vector3(10f, 0.2f, 20f), false);
+			GameObject rock = Scenes.Make("Rock", new Vector3(-13f, 0.5f, -13f), null);
+			rock.layer = 12;
+			Scenes.Box(rock, new Vector3(2f, 1f, 2f), false);
+			GameObject tile = Host.Prefab(new GameObject("Plants"));
+			tile.AddComponent<ParticleEmitter>();
+			Vegetation plants = tile.AddComponent<Vegetation>();
+			plants.ground = 1;
+			plants.shadowCasters = 1 << 11;
+			plants.noVegetation = 1 << 12;
+			VegetationPlacer placer = Add<VegetationPlacer>("Meadow", new Vector3(-15f, 10f, -15f));
+			placer.vegetationPrefab = plants;
+			placer.xSize = placer.zSize = 8f;
+			placer.xCount = placer.zCount = 2;
+			placer.particleCount = 30;
+		});
+		Assert.Same(slides[0], show.renderer.material.GetTexture("_tex0"));
+		show.NextSlide(0.5f);
+		Player.Run(0.25f);
+		Assert.Same(slides[1], show.renderer.material.GetTexture("_tex1"));
+		Assert.InRange(show.renderer.material.GetFloat("_Fader"), 0.4f, 0.6f);
+		Player.Run(0.5f);
+		Assert.Equal(1f, show.renderer.material.GetFloat("_Fader"));
+		show.NextSlide(0f);
+		Player.Run(0.1f);
+		Assert.Same(slides[2], show.renderer.material.GetTexture("_tex0"));
+		Assert.Equal(0f, show.renderer.material.GetFloat("_Fader"));
+		// The river and the lava scroll with the time, the swirl turns about the texture's centre.
+		Assert.Equal(Time.time * 0.1f, river.material.mainTextureOffset.x, 4);
+		Assert.Equal(Time.time * 0.3f, lava.GetTextureOffset("_tex2").x, 4);
+		Matrix4x4 m = swirl.material.GetMatrix("_Rotation");
+		Assert.Equal(0.5f, m.m00 * 0.5f + m.m01 * 0.5f + m.m03, 4);
+		Assert.Equal(0.5f, m.m10 * 0.5f + m.m11 * 0.5f + m.m13, 4);
+		Assert.Equal(180f, Mathf.Repeat(Mathf.Atan2(m.m10, m.m00) * Mathf.Rad2Deg - Time.time * 60f + 180f, 360f), 2);
+		// One screen at a time, the next each second; the arrow spins and bobs about its place.
+		int on = Array.FindIndex(screens, r => r.enabled);
+		Assert.Single(Array.FindAll(screens, r => r.enabled));
+		Vector3 facing = Forward(arrow);
+		Player.Run(1f);
+		Assert.True(screens[(on + 1) % 3].enabled && !screens[on].enabled);
+		Assert.InRange(Vector3.Angle(facing, Forward(arrow)), 119f, 123f);
+		Assert.InRange(arrow.transform.position.y, 1.8f, 2.2f);
+		// Plants grow inside the meadow, on the ground, not under the rock, darker where the cover hides the sun.
+		int placed = 0;
+		foreach (Vegetation v in (Vegetation[])Object.FindObjectsOfType(typeof(Vegetation))) {
+			Assert.Equal(30, v.particleEmitter.particles.Length);
+			foreach (Particle p in v.particleEmitter.particles) {
+				if (p.size > 0f) {
+					placed++;
+					Vector3 at = p.position;
+					Assert.True(Mathf.Abs(at.x + 15f) < 4f && Mathf.Abs(at.z + 15f) < 4f && at.y == 0.15f, "plant at " + at);
+					Assert.False(Mathf.Abs(at.x + 13f) < 1f && Mathf.Abs(at.z + 13f) < 1f, "plant on the rock at " + at);
+					Assert.True(at.x < -16f ? p.color.r == 0.4f : at.x < -15.2f || p.color.r == 1f, "shade at " + at);
+				}
+			}
+		}
+		Assert.InRange(placed, 100, 119);
+	}
 }
