@@ -1,15 +1,11 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
 public class WorldTests : GameTest
 {
 	const int NpcLayer = 10;
-	readonly ITestOutputHelper log;
-	public WorldTests(ITestOutputHelper log) { this.log = log; }
 
 	/// <summary>The example hub with more of the editor's objects in scene 1.</summary>
 	static GameManager Hub(Action extras)
@@ -40,7 +36,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>An NPC as its prefab is saved: controller and sensor on the root, a touchable body, the animated model.</summary>
-	static NPCMotor Npc(Vector3 at, SteeringPath path, float height)
+	static NPCMotor Npc(Vector3 at, SteeringPath path, float height, bool ai)
 	{
 		GameObject go = Scenes.Make("NPC", at, null);
 		go.layer = NpcLayer;
@@ -76,7 +72,9 @@ public class WorldTests : GameTest
 		m.hit.damage = 1;
 		m.jewelPrefab = Scenes.JewelPrefab();
 		m.deathPrefab = Host.Prefab(new GameObject("Tornado"));
-		go.AddComponent<NPCAI>();
+		if (ai) {
+			go.AddComponent<NPCAI>();
+		}
 		NPCAnimation a = go.AddComponent<NPCAnimation>();
 		a.npc = model;
 		a.footstep1 = Scenes.Sound("step1");
@@ -85,24 +83,21 @@ public class WorldTests : GameTest
 		return m;
 	}
 
-	static string State(NPCAI ai)
-	{
-		object fsm = typeof(NPCAI).GetField("fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai);
-		object s = fsm.GetType().GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fsm);
-		return s == null ? "-" : s.GetType().Name;
-	}
-
 	static float Flat(Component a, Component b) { Vector3 d = a.transform.position - b.transform.position; d.y = 0f; return d.magnitude; }
 
 	[Fact]
-	public void NpcPatrolsSpotsAndRamsTheAvatarThenWalksBackToItsPathOnLeavingItsZone()
+	public void NpcPatrolsSpotsChasesAndRamsTheAvatarSearchesAgainAndWalksBackToItsPathOnLeavingItsZone()
 	{
-		NPCMotor npc = null;
+		NPCMotor npc = null, shy = null;
 		Hub(() => {
 			SteeringPath path = Markers("Path", new Vector3(-12f, 0f, -4f), new Vector3(-12f, 0f, 4f), new Vector3(-20f, 0f, 4f), new Vector3(-20f, 0f, -4f)).gameObject.AddComponent<SteeringPath>();
-			npc = Npc(new Vector3(-12f, 0f, -4f), path, 1.2f);
-			GameObject zone = Scenes.Make("NPCZone", new Vector3(-12f, 1f, 0f), null);
-			Scenes.Box(zone, new Vector3(24f, 4f, 16f), true);
+			npc = Npc(new Vector3(-12f, 0f, -4f), path, 1.2f, true);
+			// A shy one that only evades the avatar.
+			shy = Npc(new Vector3(4f, 0f, -3f), null, 0.5f, false);
+			shy.steeringBehavior = NPCMotor.SteeringBehavior.Evade;
+			shy.pursue.maxAcceleration = 0f;
+			GameObject zone = Scenes.Make("NPCZone", new Vector3(-9f, 1f, 0f), null);
+			Scenes.Box(zone, new Vector3(30f, 4f, 16f), true);
 			zone.AddComponent<NPCZone>().activeObjects = 1 << NpcLayer;
 		});
 		Transform avatar = GameObject.Find("Avatar").transform;
@@ -116,6 +111,7 @@ public class WorldTests : GameTest
 		Assert.True(anim.IsPlaying("walk"));
 		Assert.Contains(AudioSource.played, c => c.name == "step2");
 		Assert.DoesNotContain(AudioSource.played, c => c.name == "surprised");
+		Assert.True(Flat(shy, avatar) > 15f);
 
 		// The player steps left, into the NPC's zone; coming round its loop it sees the avatar.
 		Input.SetAxis("Horizontal", -1f);
@@ -133,10 +129,16 @@ public class WorldTests : GameTest
 		Assert.True(Vector3.Distance(stop, npc.transform.position) < 0.01f);
 		Assert.Equal(4, Player.Quadrants(hud.health));
 		Assert.True(Player.RunUntil(() => Player.Quadrants(hud.health) == 3, 1.5f));
+		// After the charge it stands a while, then searches, sees the avatar again and chases it.
+		Assert.True(Player.RunUntil(() => anim.IsPlaying("idle"), 1.5f));
+		stop = npc.transform.position;
+		Player.Run(1.5f);
+		Assert.True(Vector3.Distance(stop, npc.transform.position) < 0.01f);
+		Assert.True(Player.RunUntil(() => anim.IsPlaying("surprised"), 1f));
 
-		// The charge takes it out of its zone: it walks back to its loop.
-		Assert.True(npc.transform.position.x > -2f);
-		Assert.True(Player.RunUntil(() => npc.transform.position.x < -11.5f, 10f));
+		// The chase takes it out of its zone: it walks back to its loop.
+		Assert.True(Player.RunUntil(() => npc.transform.position.x > 6f, 5f));
+		Assert.True(Player.RunUntil(() => npc.transform.position.x < -11.5f, 15f));
 		Assert.True(anim.IsPlaying("walk") && anim["walk"].speed == 1f);
 	}
 
@@ -148,20 +150,13 @@ public class WorldTests : GameTest
 		NPCMotor npc = null;
 		Hub(() => {
 			SteeringPath path = Markers("Path", new Vector3(0f, 0f, 11f), new Vector3(0f, 0f, 5f)).gameObject.AddComponent<SteeringPath>();
-			npc = Npc(path.transform.position, path, 1.2f);
+			npc = Npc(path.transform.position, path, 1.2f, true);
 			npc.GetComponent<NPCAI>().timeBeforeRam = stomp ? 2.5f : 3f;
 			// A wall behind the avatar stops a charge right below it.
 			Scenes.Box(Scenes.Make("Wall", new Vector3(0f, 1.5f, -1f), null), new Vector3(6f, 3f, 1f), false);
 		});
 		Transform avatar = GameObject.Find("Avatar").transform;
 		Animation anim = npc.transform.Find("Model").gameObject.animation;
-		NPCAI ai = npc.GetComponent<NPCAI>();
-		GameManager gm = Find<GameManager>();
-		string last = "";
-		Player.watch = () => {
-			string s = (npc ? State(ai) : "dead") + " hp" + gm.GetAvatarHealth();
-			if (s != last) { log.WriteLine(Time.time.ToString("0.00") + " " + s + " npc " + (npc ? npc.transform.position.ToString() : "") + " av " + avatar.transform.position); last = s; }
-		};
 		if (stomp) {
 			// The NPC stops before its charge: the player waits a moment and jumps high.
 			Assert.True(Player.RunUntil(() => anim["walk"].speed == 3f, 8f));
@@ -241,7 +236,6 @@ public class WorldTests : GameTest
 		WinNumericTower();
 		Assert.Null(GameObject.Find("NumericTowerMachine"));
 		Assert.Equal(new Vector3(6f, 0f, 10f), GameObject.Find("Stand(Clone)").transform.position);
-		log.WriteLine(string.Join(" | ", Application.calls.ConvertAll(c => c.name + "(" + string.Join(",", c.args) + ")")));
 	}
 
 	[Fact]
@@ -536,5 +530,55 @@ public class WorldTests : GameTest
 			}
 		}
 		Assert.InRange(placed, 100, 119);
+	}
+
+	[Fact]
+	public void HelpersBuildLineMeshesChannelsAlongRoutesAndAngles()
+	{
+		StartHub();
+		// One rectangle per segment, the segment's ends stretched by half the width, uv = xy.
+		Mesh mesh = LineMesh.GenerateMesh(new Vector3[] { Vector3.zero, new Vector3(4f, 0f, 0f), new Vector3(4f, 3f, 0f) }, 1f, Scenes.Art("line")).GetComponent<MeshFilter>().mesh;
+		Assert.Equal(new Vector3(-0.5f, -0.5f, -1f), mesh.vertices[0]);
+		Assert.Equal(new Vector3(4.5f, 3.5f, -1f), mesh.vertices[6]);
+		Assert.Equal(3.5f, mesh.uv[6].y);
+		Assert.Equal(new int[] { 0, 2, 1, 0, 3, 2, 4, 6, 5, 4, 7, 6 }, mesh.triangles);
+
+		// A channel through six waypoints; the two set back in z make a low stretch.
+		KNSplineInterpolator channel = null;
+		Host.Build(() => {
+			channel = Add<KNSplineInterpolator>("Channel", Vector3.zero);
+			channel.startPrefab = Host.Prefab(new GameObject("Start"));
+			channel.endHolePrefab = Host.Prefab(new GameObject("Hole"));
+		});
+		Vector3[] ways = { Vector3.zero, new Vector3(4f, 0f, 0f), new Vector3(4f, 4f, 0f), new Vector3(8f, 4f, 2f), new Vector3(12f, 4f, 2f), new Vector3(12f, 0f, 0f) };
+		channel.DefineRoute(Markers("Route", ways).gameObject);
+		float end = channel.fullLength - channel.holeOffset;
+		Assert.Equal(Vector3.zero, channel.ObtainPosition(-0.1f));
+		Assert.Equal(KNElementStatus.BeforeStart, channel.elementStatus);
+		Assert.Equal(new Vector3(0f, 0f, 10f), channel.ObtainPosition(0f));
+		Assert.Equal(KNElementStatus.OnChannel, channel.elementStatus);
+		Assert.True(Vector3.Distance(new Vector3(12f, 0f, 10f), channel.ObtainPosition(end)) < 0.001f);
+		Assert.True(Vector3.Distance(channel.ObtainPosition(channel.fullLength), GameObject.Find("Hole(Clone)").transform.position) < 0.001f);
+		Assert.Equal(new Vector3(0f, 0f, 10f), GameObject.Find("Start(Clone)").transform.position);
+		channel.ObtainPosition(channel.fullLength + 0.1f);
+		Assert.Equal(KNElementStatus.AfterEnd, channel.elementStatus);
+		// High legs run at z 10, the low stretch at 11; the channel goes through every waypoint.
+		Assert.Equal(new float[] { 10f, 11f, 10f }, new float[] { channel.ObtainPosition(11f).z, channel.ObtainPosition(16f).z, channel.ObtainPosition(end).z });
+		foreach (Vector3 w in ways) {
+			float nearest = 9f;
+			for (float d = 0f; d <= end; d += 0.02f) {
+				Vector3 p = channel.ObtainPosition(d);
+				p.z = w.z;
+				nearest = Mathf.Min(nearest, Vector3.Distance(p, w));
+			}
+			Assert.True(nearest < 0.05f, "waypoint " + w + " off the channel by " + nearest);
+		}
+
+		Assert.Equal(10f, Utils.AddAngles(350f, 20f));
+		Assert.Equal(350f, Utils.SubstractAngles(10f, 20f));
+		Assert.Equal(new Vector3(1f, 0f, 0f), Utils.PointOnLineSegment(new Vector3(1f, 5f, 0f), Vector3.zero, new Vector3(2f, 0f, 0f)));
+		Assert.Equal(new Vector3(2f, 0f, 0f), Utils.PointOnLineSegment(new Vector3(7f, 1f, 0f), Vector3.zero, new Vector3(2f, 0f, 0f)));
+		Vector3 s = Utils.CartesianToSpherical(new Vector3(0f, 1f, 1f));
+		Assert.True(Vector3.Distance(new Vector3(Mathf.Sqrt(2f), 0f, 45f), s) < 0.001f && Vector3.Distance(new Vector3(0f, 1f, 1f), Utils.SphericalToCartesian(s)) < 0.001f);
 	}
 }
