@@ -16,9 +16,9 @@ namespace UnityEngine
 	{
 		/// <summary>HOST: half the height of the view, in world units.</summary>
 		public float orthographicSize = 5f;
-		/// <summary>HOST: the depths that the view covers.</summary>
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
+		/// <summary>The depths that the view covers.</summary>
+		internal float nearClipPlane = 0.3f;
+		internal float farClipPlane = 1000f;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 

@@ -58,13 +58,11 @@ namespace UnityEngine
 		public bool isKinematic;
 		/// <summary>HOST: falls under Physics.gravity when true.</summary>
 		public bool useGravity = true;
-		/// <summary>HOST: an impulse changes the velocity by force / mass.</summary>
-		public float mass = 1f;
-
+		/// <summary>An impulse on a body of unit mass: the velocity changes by the force; it doesn't spin.</summary>
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
 			if (!isKinematic) {
-				velocity += force / mass;
+				velocity += force;
 			}
 		}
 	}
