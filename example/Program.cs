@@ -56,11 +56,8 @@ public static class Program
 	{
 		Print("level", Application.loadedLevel.ToString());
 		HUD hud = (HUD)Object.FindObjectsOfType(typeof(HUD))[0];
-		if (hud.hudCamera.enabled) {
-			Print("HUD jewels", Player.Digits(hud.jewels));
-			Print("HUD experience", Player.Digits(hud.videogames));
-			Print("HUD health", Player.Quadrants(hud.health).ToString());
-		}
+		Print("HUD", !hud.hudCamera.enabled ? "hidden" : "jewels " + Player.Digits(hud.jewels)
+			+ ", experience " + Player.Digits(hud.videogames) + ", health " + Player.Quadrants(hud.health));
 		foreach (GUIText text in (GUIText[])Object.FindObjectsOfType(typeof(GUIText))) {
 			if (text.enabled && text.text != "") {
 				Print("text " + text.name + " #" + text.GetHashCode() % 1000, text.text.Replace("\n", " / "));
