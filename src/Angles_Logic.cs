@@ -117,7 +117,12 @@ public class Angles_Logic : MonoBehaviour
 	void GenerateGame()
 	{
 		if(anchor!=null)
+		{
+			// The quads' and angle images' meshes are their own and go with them.
+			foreach(MeshFilter meshFilter in anchor.GetComponentsInChildren<MeshFilter>())
+				Destroy(meshFilter.mesh);
 			Destroy(anchor);
+		}
 		anchor = new GameObject("Anchor");
 
 		UpdateChallenge();
@@ -192,7 +197,12 @@ public class Angles_Logic : MonoBehaviour
 	public void TimeOver()
 	{
 		if(anchor!=null)
+		{
+			// The quads' and angle images' meshes are their own and go with them.
+			foreach(MeshFilter meshFilter in anchor.GetComponentsInChildren<MeshFilter>())
+				Destroy(meshFilter.mesh);
 			Destroy(anchor);
+		}
 		miniGameScreenInfo.Finish();
 	}
 

@@ -50,7 +50,7 @@ public class AvatarLighting : MonoBehaviour {
 	
 	// push color
 	public void PushColor(Color newColor) {
-		savedColors.Push(currentColor);
+		savedColors.Push(desiredColor);
 		desiredColor = newColor;
 		// Pushed and popped colors take on the current alpha, so fading away for the camera
 		// survives color changes.
@@ -120,6 +120,8 @@ public class AvatarLighting : MonoBehaviour {
 	
 	// flash
 	public void Flash(float flashingTime, float flashTime) {
+		// A new flash replaces one still running.
+		StopAllCoroutines();
 		StartCoroutine(DoFlash(flashingTime, flashTime));
 	}
 	

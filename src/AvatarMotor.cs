@@ -755,6 +755,7 @@ public class AvatarMotor : MonoBehaviour {
 			if (owner.didSpin && Time.time - owner.lastJumpTime < owner.jumpTimeMargin) {
 				owner.didGlide = true;
 				fsm.GotoState(owner.glideState);
+				return;
 			}
 			
 			owner.velocity.y -= owner.gravity * Time.deltaTime;

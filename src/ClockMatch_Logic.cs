@@ -122,7 +122,7 @@ public class ClockMatch_Logic: MonoBehaviour {
     UpdateChallenge();
 
     Transform winning = (Transform) Instantiate(textNoAction, new Vector3(0.05f, 0.06f, 0.0f), Quaternion.identity);
-    winning.parent = transform;
+    winning.parent = anchor.transform;
 
     GUIText winText = (GUIText) winning.GetComponent("GUIText");
     winText.text = "Coloca cada reloj en el lugar que le corresponde";

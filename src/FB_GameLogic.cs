@@ -190,6 +190,9 @@ public class FB_GameLogic : MonoBehaviour
                 }
                 currentChallenge = challenges[level - 1];
                 timeBetweenDrops = 1.0f / dropRateStart;
+                // The drop rate ramps up again from the slowest.
+                StopAllCoroutines();
+                StartCoroutine(RampUp());
                 hpos = -dropWidth / 2;
                 hdir = 2;
                 leftBallsChecked = 0;

@@ -45,6 +45,8 @@ public class HudLevelUp : MonoBehaviour
 	public void ShowLeveledUpTo(int n)
 	{
 		this.SetNumberTo(n);
+		// A new level-up replaces the one still showing.
+		StopAllCoroutines();
 		StartCoroutine(DoShow());
 	}
 	

@@ -117,8 +117,12 @@ public class HudNumber : MonoBehaviour
 		this.newValues.Clear();
 		this.state = State.Waiting;
 		this.rotator = null;
-		if (this.numberTiles)
+		// The tiles' meshes are their own and go with them.
+		if (this.numberTiles) {
+			foreach (MeshFilter tile in this.numberTiles.GetComponentsInChildren<MeshFilter>())
+				Destroy(tile.mesh);
 			Destroy(this.numberTiles);
+		}
 		
 		this.numberTiles = new GameObject("Number");
 		this.numberTiles.transform.parent = this.transform;
@@ -137,6 +141,8 @@ public class HudNumber : MonoBehaviour
 	
 	void SetupIncreaseTo(int n)
 	{
+		foreach (MeshFilter tile in this.numberTiles.GetComponentsInChildren<MeshFilter>())
+			Destroy(tile.mesh);
 		Destroy(this.numberTiles);
 		this.numberTiles = new GameObject("Number");
 		this.numberTiles.transform.parent = this.transform;

@@ -98,7 +98,7 @@ public class KNSplineInterpolator : MonoBehaviour {
 			elementStatus = KNElementStatus.BeforeStart;
 			return Vector3.zero;
 		}
-		else if (distance > fullLength) {
+		else if (distance > fullLength || lengths == null) {
 			elementStatus = KNElementStatus.AfterEnd;
 			return Vector3.zero;
 		}
@@ -138,13 +138,16 @@ public class KNSplineInterpolator : MonoBehaviour {
 	}
  
 	/// <summary>
-	/// Destroys the previous channel objects before rebuilding; with fewer than two waypoints the
-	/// route is cleared and positions all report AfterEnd for positive distances.
+	/// Destroys the previous channel objects and their meshes before rebuilding; with fewer than
+	/// two waypoints the route is cleared and positions all report AfterEnd from distance 0 on.
 	/// </summary>
 	public void DefineRoute(GameObject root) {
 		route = root;
 
 		if (tmpObjects != null) {
+			foreach (MeshFilter filter in tmpObjects.GetComponentsInChildren<MeshFilter>()) {
+				Destroy(filter.mesh);
+			}
 			Destroy(tmpObjects);
 		}
 		tmpObjects = new GameObject("TmpObjects");

@@ -12,8 +12,9 @@ public class MULError: MonoBehaviour {
 		// timeToLive seconds.
 		GameObject obj = MULUtils.CreateQuad( "Error", size, size, material);
 		Transform objTransform = obj.transform;
-		// Placed 3 units forward in world space before parenting, so it keeps that world position.
-		objTransform.position = Vector3.forward * 3;
+		// Centred on the marker, at z 3 in world space in front of the board; parenting keeps that
+		// world position.
+		objTransform.position = new Vector3(transform.position.x, transform.position.y, 3);
 		objTransform.parent = this.transform;
 	}
 

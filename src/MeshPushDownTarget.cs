@@ -59,5 +59,7 @@ public class MeshPushDownTarget : PushDownButtonTarget
 			}
 			yield return null;
 		}
+		// The renderer's own copy of the material goes with the mesh object.
+		Destroy(material);
 	}
 }

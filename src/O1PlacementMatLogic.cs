@@ -40,6 +40,7 @@ public class O1PlacementMatLogic : MonoBehaviour
 		backSize = width * tileSpace;
 		if (back != null)
 		{
+			Destroy(back.GetComponent<MeshFilter>().mesh);
 			Destroy(back);
 		}
 		// The texture repeats width times, one per slot.

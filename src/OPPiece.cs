@@ -74,7 +74,7 @@ public class OPPiece : MonoBehaviour {
 		if (miniGameManager.IsStopped()) {
 			if (state != OPPieceState.AtEase && state != OPPieceState.Applied) {
 				myTransform.position = lastPosition;
-				state = OPPieceState.AtEase;
+				state = applied ? OPPieceState.Applied : OPPieceState.AtEase;
 			}
 			return;
 		}

@@ -258,9 +258,10 @@ public class OperacionesLogic : MonoBehaviour
 		int val = 0;
 		bool ok = false;
 		int disabled = 0;
-		if (withMultiply)
+		if (withMultiply && count > 1)
 		{
-			// disabled is 11...1 in base 3, the value where every equation would be Subtract.
+			// disabled is 11...1 in base 3, the value where every equation would be Subtract. A
+			// single equation can only be Subtract, as without multiply.
 			for (int qq = 0; qq < count; qq++)
 			{
 				disabled = disabled * 3 + 1; 
@@ -268,9 +269,8 @@ public class OperacionesLogic : MonoBehaviour
 		}
 		while (!ok)
 		{
-			// Range(1, maxVal - 1) excludes 0 (all Add) and maxVal - 2 and maxVal - 1; with count
-			// 2 and no multiply only 1 and 2 can come out. The loop never ends if no other value
-			// is possible.
+			// Range(1, maxVal - 1) excludes 0 (all Add) and maxVal - 1 (all Multiply, or all
+			// Subtract without multiply); with count 2 and no multiply only 1 and 2 can come out.
 			val = UnityEngine.Random.Range(1, maxVal - 1);
 			if (val != disabled) { ok = true; }
 		}

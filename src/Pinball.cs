@@ -440,7 +440,7 @@ public class Pinball : MonoBehaviour {
 	private void UpdateTimeDisplay() {
 		int t = (int)remainingPlayTime;
 		// Running out of time ends the current throw by forcing the score screen.
-		if (t < 0) {
+		if (remainingPlayTime < 0) {
 			t = 0;
 			state = State.UpdateScore;
 		}
@@ -597,6 +597,7 @@ public class Pinball : MonoBehaviour {
         gravity = new Vector3(0, -10, 0);
         this.cameraVelocity = cameraVelocity;
         time = 0.0f;
+        oldVt = 0.0f;
 		waitForInput.enabled = false;
         state = State.BallBouncing;
     }

@@ -31,7 +31,7 @@ public class ShapeGate : MonoBehaviour
     public void OnTriggerEnter(Collider collider)
 	{
         GameObject otherObject = collider.gameObject;
-		if (otherObject.tag == keyTag)
+		if (otherObject.tag == keyTag && !opening)
         {
             shape = otherObject;
             opening = true;

@@ -16,8 +16,8 @@ public class TCColumn
 	private Vector3						position;
 	
 	/// <summary>
-	/// Column bounds: x runs from the left edge rightwards by width, y is centred on position with
-	/// height split evenly above and below.
+	/// Column bounds: x runs from the frame's left edge, border left of position, rightwards by
+	/// width; y is centred on position with height split evenly above and below.
 	/// </summary>
 	private float						minX,
 										maxX,
@@ -25,14 +25,14 @@ public class TCColumn
 										maxY;
 	
 	// ******************************************************************************
-	public TCColumn(Vector3 pos, Fraction size, float width, float height)
+	public TCColumn(Vector3 pos, Fraction size, float width, float height, float border)
 	{
 		fullSize					= size;
 		used						= 0;
 		pieces						= new List<TCPiece>();
 		position					= pos;
-		minX						= position.x;
-		maxX						= position.x + width;
+		minX						= position.x - border;
+		maxX						= minX + width;
 		minY						= position.y - height/2f;
 		maxY						= position.y + height/2f;
 	}

@@ -43,7 +43,7 @@ public class TCColumns : MonoBehaviour
 			// counts as over the column.
 			float						elemSizeX = columnWidth + 2f * borderSize,
 										elemSizeY = columnHeight + 2f * borderSize;
-			columns[i] = new TCColumn(position, columnSize, elemSizeX, elemSizeY);
+			columns[i] = new TCColumn(position, columnSize, elemSizeX, elemSizeY, borderSize);
 
 			// Create empty column graphics
 			GameObject					element = TCUtils.CreateExtendedQuad("Column_" + i, elemSizeX, elemSizeY, columnMaterial, borderSize, borderSize / elemSizeY, TCAlignment.MiddleLeft, false);

@@ -32,8 +32,9 @@ public class TrivialPathFollower : MonoBehaviour
 
     public void Start()
     {
-        // Snaps to the start point; unlike SimplePathFollower there is no turning.
-        thisTransform.position = path.GetWaypoint(startWaypoint);
+        // Snaps to the start point; unlike SimplePathFollower there is no turning. The follower
+        // holds there until its first leg is set up.
+        thisTransform.position = fromPosition = toPosition = path.GetWaypoint(startWaypoint);
 
         currentWaypoint = startWaypoint;
 

@@ -19,6 +19,7 @@ public class Wanderer : MonoBehaviour
     public float moveRange = .5f;
     public float maxRot = 90;
     public int testRays = 4;
+    public float probeDistance = 10;
     public LayerMask obstacles;
     public GameObject sensorObject;
 
@@ -139,14 +140,17 @@ public class Wanderer : MonoBehaviour
             dir = quat * dir;
 
             RaycastHit hitInfo;
-            Physics.Raycast(
+            // A ray that hits nothing within probeDistance counts as that much room.
+            if (!Physics.Raycast(
                 target + Vector3.up * obstaclesHeight,
                 dir,
                 out hitInfo,
-                Mathf.Infinity,
-                obstacles.value);
+                probeDistance,
+                obstacles.value))
+            {
+                hitInfo.distance = probeDistance;
+            }
 
-            // A ray that hits nothing leaves distance 0, so open directions count as blocked.
             if (hitInfo.distance > bestLength)
             {
                 bestLength = hitInfo.distance;

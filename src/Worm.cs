@@ -64,11 +64,14 @@ public class Worm : MonoBehaviour {
 		}
 
 		for (int i = 0; i < transforms.Length; i++) {
-			Quaternion q0 = transforms[i].rotation;
-			Quaternion q1 = Quaternion.LookRotation(targets[i].position - transforms[i].position);
-			// Rotation eases toward the target at rotationDamping per second, while position snaps
-			// to it in the same step.
-			transforms[i].rotation = Quaternion.Slerp(q0, q1, rotationDamping * Time.deltaTime);
+			// A target that has not moved since the last step leaves the heading as it is.
+			if (targets[i].position != transforms[i].position) {
+				Quaternion q0 = transforms[i].rotation;
+				Quaternion q1 = Quaternion.LookRotation(targets[i].position - transforms[i].position);
+				// Rotation eases toward the target at rotationDamping per second, while position snaps
+				// to it in the same step.
+				transforms[i].rotation = Quaternion.Slerp(q0, q1, rotationDamping * Time.deltaTime);
+			}
 			transforms[i].position = targets[i].position;
 		}
 	}

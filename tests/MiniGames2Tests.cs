@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -304,26 +305,30 @@ public class MiniGames2Tests : GameTest
 		Assert.Same(game.clipWin, AudioSource.played[AudioSource.played.Count - 1]);
 	}
 
+	static GameObject Operaciones(int numEquations, bool withMultiply)
+	{
+		MiniGameScreenInfo screen = Screen("Operaciones");
+		OperacionesLogic logic = screen.gameObject.AddComponent<OperacionesLogic>();
+		OPChallenge c = new OPChallenge();
+		c.numEquations = numEquations;
+		c.numOperations = 1;
+		c.singleDigit = true;
+		c.withMultiply = withMultiply;
+		c.extraTime = 7;
+		logic.challenges = new OPChallenge[] { c };
+		logic.addMaterial = Scenes.Art("plus");
+		logic.subtractMaterial = Scenes.Art("minus");
+		logic.multiplyMaterial = Scenes.Art("times");
+		logic.piecesPosition = Place("Pieces", 35f, 20f, screen);
+		logic.equationsPosition = Place("Equations", -20f, 20f, screen);
+		logic.equationPrefab = Equation<OPEquation>();
+		return screen.gameObject;
+	}
+
 	[Fact]
 	public void OperacionesRefusesAWrongSignAndATakenCellThenRightSignsScoreAndEndTheRound()
 	{
-		StartMiniGame(() => {
-			MiniGameScreenInfo screen = Screen("Operaciones");
-			OperacionesLogic logic = screen.gameObject.AddComponent<OperacionesLogic>();
-			OPChallenge c = new OPChallenge();
-			c.numEquations = 2;
-			c.numOperations = 1;
-			c.singleDigit = true;
-			c.extraTime = 7;
-			logic.challenges = new OPChallenge[] { c };
-			logic.addMaterial = Scenes.Art("plus");
-			logic.subtractMaterial = Scenes.Art("minus");
-			logic.multiplyMaterial = Scenes.Art("times");
-			logic.piecesPosition = Place("Pieces", 35f, 20f, screen);
-			logic.equationsPosition = Place("Equations", -20f, 20f, screen);
-			logic.equationPrefab = Equation<OPEquation>();
-			return screen.gameObject;
-		});
+		StartMiniGame(() => Operaciones(2, false));
 		MiniGameScreenInfo info = Find<MiniGameScreenInfo>();
 		Player.Run(0.1f);
 		OPTarget[] cells = All<OPTarget>();
@@ -357,5 +362,10 @@ public class MiniGames2Tests : GameTest
 		Assert.Equal("Puntos: 00010", info.scoreText.text);
 		Assert.Equal(7, TimeGained(info, () => info.messageDisplay.active, 1f));
 		Assert.Equal(2, Errors());
+
+		// One equation with multiplication on: its round is drawn and shows one sign.
+		Player.Reset();
+		Assert.True(Task.Run(() => StartMiniGame(() => Operaciones(1, true))).Wait(10000), "the round is never drawn");
+		Assert.Single(All<OPPiece>());
 	}
 }

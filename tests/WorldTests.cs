@@ -272,7 +272,7 @@ public class WorldTests : GameTest
 	{
 		SimplePathFollower bus = null;
 		TrivialPathFollower boat = null;
-		Wanderer critter = null;
+		Wanderer critter = null, roamer = null;
 		Worm worm = null;
 		VerticalPlatform lift = null;
 		Rotator fan = null;
@@ -297,6 +297,10 @@ public class WorldTests : GameTest
 			critter.sensorObject = Scenes.Make("Shell", critter.transform.position, critter.transform);
 			Scenes.Box(critter.sensorObject, new Vector3(1f, 1f, 1f), false).center = new Vector3(0f, 0.5f, 0f);
 			critter.sensorObject.tag = "Touchable";
+			// Nothing stands on this one's obstacle layer: open all round.
+			roamer = Add<Wanderer>("Roamer", new Vector3(-20f, 0f, -20f));
+			roamer.obstacles = 1 << 13;
+			roamer.sensorObject = Scenes.Make("Fur", roamer.transform.position, roamer.transform);
 			worm = Add<Worm>("Worm", new Vector3(10f, 0f, -10f));
 			worm.target = bus.transform;
 			GameObject segment = Host.Prefab(new GameObject("Segment"));
@@ -343,8 +347,6 @@ public class WorldTests : GameTest
 		// The bus runs its ping-pong route A B C B A, turning at each stop; the worm follows it.
 		Assert.True(Player.RunUntil(() => Vector3.Distance(bus.transform.position, new Vector3(16f, 0f, -4f)) < 0.01f, 6f));
 		Assert.True(Vector3.Distance(Forward(bus), new Vector3(1f, 0f, 0f)) < 0.01f);
-		Player.Run(1.5f);
-		Assert.True(bus.transform.position.x < 15f && Vector3.Distance(Forward(bus), new Vector3(-1f, 0f, 0f)) < 0.01f);
 		Transform[] segments = new Transform[3];
 		int n = 0;
 		foreach (Transform t in (Transform[])Object.FindObjectsOfType(typeof(Transform))) {
@@ -352,6 +354,11 @@ public class WorldTests : GameTest
 				segments[n++] = t;
 			}
 		}
+		// While the bus turns on the spot, the worm's head keeps its heading.
+		Player.Run(0.1f);
+		Assert.True(Vector3.Distance(Forward(segments[0]), new Vector3(1f, 0f, 0f)) < 0.01f);
+		Player.Run(1.5f);
+		Assert.True(bus.transform.position.x < 15f && Vector3.Distance(Forward(bus), new Vector3(-1f, 0f, 0f)) < 0.01f);
 		Assert.True(Vector3.Distance(segments[0].position, bus.transform.position) < 0.1f);
 		for (int k = 1; k < 3; k++) {
 			Assert.InRange(Vector3.Distance(segments[k].position, segments[k - 1].position), 0.9f, 1.1f);
@@ -361,6 +368,7 @@ public class WorldTests : GameTest
 		Assert.StartsWith("2012", visits);
 		Assert.True(minY < 0.01f && maxY > 2.99f && maxY < 3.01f);
 		Assert.True(walked > 10f, "walked " + walked);
+		Assert.True(Vector3.Distance(roamer.transform.position, new Vector3(-20f, 0f, -20f)) > 1f);
 		Assert.NotNull(critter.sensorObject.GetComponent<WandererSensor>());
 	}
 
@@ -573,6 +581,10 @@ public class WorldTests : GameTest
 			}
 			Assert.True(nearest < 0.05f, "waypoint " + w + " off the channel by " + nearest);
 		}
+		// A route of one waypoint leaves no channel: from 0 on, every distance is after its end.
+		channel.DefineRoute(Markers("Stub", Vector3.zero).gameObject);
+		Assert.Equal(Vector3.zero, channel.ObtainPosition(0f));
+		Assert.Equal(KNElementStatus.AfterEnd, channel.elementStatus);
 
 		Assert.Equal(10f, Utils.AddAngles(350f, 20f));
 		Assert.Equal(350f, Utils.SubstractAngles(10f, 20f));

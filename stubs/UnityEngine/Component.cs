@@ -56,5 +56,15 @@ namespace UnityEngine
 		{
 			return Engine.StartCoroutine(this, routine);
 		}
+
+		/// <summary>Ends every coroutine that this behaviour runs.</summary>
+		public void StopAllCoroutines()
+		{
+			foreach (Coroutine c in Engine.coroutines) {
+				if (ReferenceEquals(c.owner, this)) {
+					c.done = true;
+				}
+			}
+		}
 	}
 }
