@@ -124,10 +124,10 @@ public class CMTitleMovement : MonoBehaviour {
         }
 
         time += Time.deltaTime;
-        float freq = time / totalTime;
-        if (freq < 1)
+        float ratio = time / totalTime;
+        if (ratio < 1)
         {
-            transform.position = Vector3.Lerp(startingReturnPosition, draggedStartPosition, freq);
+            transform.position = Vector3.Lerp(startingReturnPosition, draggedStartPosition, ratio);
         }
         else
         {
