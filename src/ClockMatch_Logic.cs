@@ -261,12 +261,12 @@ public class ClockMatch_Logic: MonoBehaviour {
         Transform clock = (Transform) Instantiate(clockPrefab, new Vector3(linesX[a], lineY - b * 12, 0f), Quaternion.identity);
         clock.parent = anchor.transform;
 
-        // The slot index is drawn at random without repeats, so clock number cont belongs in slot
-        // temp and the slot and clock order differ.
-        int temp = GetNextDate();
+        // The slot index is drawn at random without repeats, so clock number cont belongs in that
+        // slot and the slot and clock order differ.
+        int slot = GetNextDate();
 
-        float angLarge = hours[temp];
-        int angShort = minutes[temp];
+        float angLarge = hours[slot];
+        int angShort = minutes[slot];
         // The short hand moves between hours: 3:30 gives 3.5, turning it 3.5/12 of a full turn.
         angLarge = angLarge + (angShort/60f);
 
@@ -292,7 +292,7 @@ public class ClockMatch_Logic: MonoBehaviour {
         prefabs[cont] = clock;
         // grid stores which clock is correct for each slot; ValidateGame compares it with
         // mapValues.
-        grid[temp] = cont;
+        grid[slot] = cont;
       }
     }
 
