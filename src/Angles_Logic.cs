@@ -264,8 +264,8 @@ public class Angles_Logic : MonoBehaviour
 
 			// Each piece draws a random unused slot; grid records which piece belongs in that
 			// slot, so a slot is correct only when its placed piece id matches.
-			int rangeBlock = GetNextAngle();
-			int value = angles[rangeBlock];
+			int slot = GetNextAngle();
+			int value = angles[slot];
 
 			GameObject angleImage = CreateAngleImage("Angle_"+i, value);
 			Transform angleTransform = angleImage.transform;
@@ -280,7 +280,7 @@ public class Angles_Logic : MonoBehaviour
 			movement.valueBlock = i;
 			movement.speed = speed;
 
-			grid[rangeBlock] = i;
+			grid[slot] = i;
 		}
 
 		// Every slot starts empty; -1 marks a free slot throughout.
