@@ -174,7 +174,7 @@ public class Angles_Logic : MonoBehaviour
 	/// </summary>
 	public Vector3 CanPlace(Transform transformReference, int valueBlock)
 	{
-		Vector3 hasPosition = new Vector3(0,0,0);
+		Vector3 positionEnd = new Vector3(0,0,0);
 		LeaseBlock(valueBlock);
 		for(int i=0;i<mapValues.Length;i++)
 		{
@@ -185,13 +185,13 @@ public class Angles_Logic : MonoBehaviour
 			if(Mathf.Abs(optionPosition.x-refPosition.x)<overlapSize && Mathf.Abs(optionPosition.y-refPosition.y)<overlapSize && mapValues[i]==-1)
 			{
 				mapValues[i] = valueBlock;
-				hasPosition = options[i].position;
+				positionEnd = options[i].position;
 				break;
 			}
 		}
 		// Recolours every slot and may call Won when all pieces sit in their matching slots.
 		ValidateGame();
-		return hasPosition;
+		return positionEnd;
 	}
 
 	public void TimeOver()
