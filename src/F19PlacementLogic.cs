@@ -25,8 +25,8 @@ public class F19PlacementLogic : MonoBehaviour
     /// </summary>
     public Vector3 CanPlace(int tileId, Transform tileTransform)
     {
-        F19TitleMovement values = f19Logic.prefabs[tileId].GetComponent<F19TitleMovement>();
-        return f19Logic.CanPlace(tileTransform, values.valueBlock);
+        F19TitleMovement tileMovement = f19Logic.prefabs[tileId].GetComponent<F19TitleMovement>();
+        return f19Logic.CanPlace(tileTransform, tileMovement.valueBlock);
     }
 
     public void ClearBlocks()
