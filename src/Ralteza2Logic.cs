@@ -191,8 +191,8 @@ public class Ralteza2Logic : MonoBehaviour {
 
 		// Spreads the rows so the first and last fill the area height; a single column divides by
 		// zero.
-		float pieceXSpace = (piecesAreaHeight - _numRows * pieceHeight) / (_numRows - 1) + pieceHeight;
-		float pieceYSpace = (piecesAreaWidth - _numCols * pieceWidth) / (_numCols - 1) + pieceWidth;
+		float pieceYSpace = (piecesAreaHeight - _numRows * pieceHeight) / (_numRows - 1) + pieceHeight;
+		float pieceXSpace = (piecesAreaWidth - _numCols * pieceWidth) / (_numCols - 1) + pieceWidth;
 
 		int tileCounter = 0;
 		float xpos = piecesPosition.position.x;
@@ -203,7 +203,7 @@ public class Ralteza2Logic : MonoBehaviour {
 			for (int i = 0; i < 2; i++) {
 				int row = tileCounter / _numCols;
 				int col = tileCounter % _numCols;
-				Vector3 pos = new Vector3(xpos + col * pieceYSpace, ypos - row * pieceXSpace, zpos);
+				Vector3 pos = new Vector3(xpos + col * pieceXSpace, ypos - row * pieceYSpace, zpos);
 				CreatePiece("Piece", tileCounter, value, pos, eq);
 				tileCounter++;
 			}
