@@ -294,7 +294,7 @@ public class MultiplyLogic : MonoBehaviour
 	private void Place(List<int> digitos, float x, float y, int numHide, Transform tmpParent, int numSpaces = 0, bool esMultiplicador = false)
 	{
 		int max = digitos.Count;
-		bool[] digitValues = new bool[max];
+		bool[] hiddenDigits = new bool[max];
 		for(int cont = 0; cont < numHide; cont++)
 		{
 			int digitIndex;
@@ -302,8 +302,8 @@ public class MultiplyLogic : MonoBehaviour
 			{
 				digitIndex = UnityEngine.Random.Range(0, max);
 			}
-			while(digitValues[digitIndex]);
-			digitValues[digitIndex] = true;
+			while(hiddenDigits[digitIndex]);
+			hiddenDigits[digitIndex] = true;
 		}
 		// Padding dashes occupy the lowest columns of a shifted partial product.
 		for(int cont = 0; cont < numSpaces; cont++)
@@ -323,7 +323,7 @@ public class MultiplyLogic : MonoBehaviour
 			Transform mytrans = go.transform;
 			// A hidden digit becomes an empty space at its slot plus a draggable piece carrying
 			// the digit text; the piece's position is set later by PlacePieces.
-			if(digitValues[cont])
+			if(hiddenDigits[cont])
 			{
 				GameObject space = MULUtils.CreateQuad("space_" + digito, digitWidth, pieceHeight, spaceMaterial, MULAlignment.MiddleCenter, 1.0f, 1.0f, false);
 				space.transform.parent = tmpParent;
