@@ -168,9 +168,8 @@ public class NumericTower_Logic : MonoBehaviour {
 		// Lays out the nine clickable blocks, valued 1 to 9, in three columns: a new column starts
 		// after the 4 and after the 7, moving 6 units to the right.
 		for (int i=1; i<10; i++) {
-			int vert = horizontal;
 			Transform miTransform;
-			miTransform = ((Transform)Instantiate(prefabs[i-1], new Vector3(vertical,vert,0), Quaternion.identity));
+			miTransform = ((Transform)Instantiate(prefabs[i-1], new Vector3(vertical,horizontal,0), Quaternion.identity));
 			miTransform.parent = this.transform;
 			Click click = miTransform.GetComponentInChildren<Click>();
 			click.logic = this;
