@@ -163,23 +163,23 @@ public class NumericTower_Logic : MonoBehaviour {
 		// Registers TimeOver as the callback MiniGameScreenInfo invokes when the clock reaches
 		// zero.
 		miniGameScreenInfo.timeOver = TimeOver;
-		int vertical = 30;
-		int horizontal = 0;
+		int horizontal = 30;
+		int vertical = 0;
 		// Lays out the nine clickable blocks, valued 1 to 9, in three columns: a new column starts
 		// after the 4 and after the 7, moving 6 units to the right.
 		for (int i=1; i<10; i++) {
 			Transform miTransform;
-			miTransform = ((Transform)Instantiate(prefabs[i-1], new Vector3(vertical,horizontal,0), Quaternion.identity));
+			miTransform = ((Transform)Instantiate(prefabs[i-1], new Vector3(horizontal,vertical,0), Quaternion.identity));
 			miTransform.parent = this.transform;
 			Click click = miTransform.GetComponentInChildren<Click>();
 			click.logic = this;
 			// Each block is stacked higher in proportion to its value; for example, after the 1
 			// the next y is 0+1*2+3 = 5.
-			horizontal = horizontal + i*2+3;
+			vertical = vertical + i*2+3;
 			if(i==4 || i==7)
 			{
-				vertical += 6;
-				horizontal = 0+i;
+				horizontal += 6;
+				vertical = 0+i;
 			}
 		}
 		// The pattern must exist before the timer starts, since the goal is set inside
