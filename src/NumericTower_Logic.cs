@@ -308,7 +308,7 @@ public class NumericTower_Logic : MonoBehaviour {
 		int usar = 100;
 		// Draws again until the sum is 25 or less and is not one of the listed primes. Two pieces
 		// reach at most 18, so only the prime check matters for them.
-		while (usar>25 || notPrime(usar) )//que no sea mayor a 25 y no sea un numero primo
+		while (usar>25 || isPrime(usar) )//que no sea mayor a 25 y no sea un numero primo
 		{
 			usar = 0;
 			// Random.Range with integers excludes the upper bound, so each value falls between 1
@@ -342,7 +342,7 @@ public class NumericTower_Logic : MonoBehaviour {
 	/// </summary>
 	/// <returns><c>true</c>, si el número está en la lista de primos, <c>false</c> otherwise.</returns>
 	/// <param name="val">El número a comparar.</param>
-	private bool notPrime(int val) {
+	private bool isPrime(int val) {
 		for(int i = 0; i < primes.Length; i++) {
 			if (val == primes[i]) {
 				return true;
