@@ -163,24 +163,23 @@ public class NumericTower_Logic : MonoBehaviour {
 		// Registers TimeOver as the callback MiniGameScreenInfo invokes when the clock reaches
 		// zero.
 		miniGameScreenInfo.timeOver = TimeOver;
-		int vertical = 30;
-		int horizontal = 0;
+		int horizontal = 30;
+		int vertical = 0;
 		// Lays out the nine clickable blocks, valued 1 to 9, in three columns: a new column starts
 		// after the 4 and after the 7, moving 6 units to the right.
 		for (int i=1; i<10; i++) {
-			int vert = horizontal;
 			Transform miTransform;
-			miTransform = ((Transform)Instantiate(prefabs[i-1], new Vector3(vertical,vert,0), Quaternion.identity));
+			miTransform = ((Transform)Instantiate(prefabs[i-1], new Vector3(horizontal,vertical,0), Quaternion.identity));
 			miTransform.parent = this.transform;
 			Click click = miTransform.GetComponentInChildren<Click>();
 			click.logic = this;
 			// Each block is stacked higher in proportion to its value; for example, after the 1
 			// the next y is 0+1*2+3 = 5.
-			horizontal = horizontal + i*2+3;
+			vertical = vertical + i*2+3;
 			if(i==4 || i==7)
 			{
-				vertical += 6;
-				horizontal = 0+i;
+				horizontal += 6;
+				vertical = 0+i;
 			}
 		}
 		// The pattern must exist before the timer starts, since the goal is set inside
@@ -309,7 +308,7 @@ public class NumericTower_Logic : MonoBehaviour {
 		int usar = 100;
 		// Draws again until the sum is 25 or less and is not one of the listed primes. Two pieces
 		// reach at most 18, so only the prime check matters for them.
-		while (usar>25 || notPrime(usar) )//que no sea mayor a 25 y no sea un numero primo
+		while (usar>25 || isPrime(usar) )//que no sea mayor a 25 y no sea un numero primo
 		{
 			usar = 0;
 			// Random.Range with integers excludes the upper bound, so each value falls between 1
@@ -343,7 +342,7 @@ public class NumericTower_Logic : MonoBehaviour {
 	/// </summary>
 	/// <returns><c>true</c>, si el número está en la lista de primos, <c>false</c> otherwise.</returns>
 	/// <param name="val">El número a comparar.</param>
-	private bool notPrime(int val) {
+	private bool isPrime(int val) {
 		for(int i = 0; i < primes.Length; i++) {
 			if (val == primes[i]) {
 				return true;
