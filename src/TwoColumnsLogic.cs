@@ -200,8 +200,8 @@ public class TwoColumnsLogic : MonoBehaviour {
                 numPieces[1] = 1;
                 blocked[1] = true;
                 
-                int numE = (int)finalColumnsSize.Numerator;
-                int denE = (int)finalColumnsSize.Denominator;
+                int numE = finalColumnsSize.Numerator;
+                int denE = finalColumnsSize.Denominator;
                 
                 // Pieces filling the rest of both columns
                 numPieces[denE] = 2 * numE - denE;
@@ -222,8 +222,8 @@ public class TwoColumnsLogic : MonoBehaviour {
                 blocked[denominator] = true;
                 break;
             case TCChallengeType.Proportions:  // The pieces necessary are a portion completing the unit 'size', and an equivalent portion of that portion
-                numE = (int)finalColumnsSize.Numerator;
-                denE = (int)finalColumnsSize.Denominator;
+                numE = finalColumnsSize.Numerator;
+                denE = finalColumnsSize.Denominator;
                 
                 // Portion (not unit)
                 numPieces[denE] = numE;
@@ -241,8 +241,8 @@ public class TwoColumnsLogic : MonoBehaviour {
                 numPieces[1] = 1;
                 blocked[1] = true;
                 
-                numE = (int)finalColumnsSize.Numerator;
-                denE = (int)finalColumnsSize.Denominator;
+                numE = finalColumnsSize.Numerator;
+                denE = finalColumnsSize.Denominator;
                 
                 // Portion less a unit
                 numPieces[denE] = numE - denE;
@@ -345,7 +345,7 @@ public class TwoColumnsLogic : MonoBehaviour {
             Fraction piece = pieces[ choice ];
             pieces.RemoveAt(choice);
             
-            int denominator = (int)piece.Denominator;
+            int denominator = piece.Denominator;
         
             float pieceWidth = stepWidth * (float)piece;        
             // Required denominators were all blocked when the board was built and dummy
