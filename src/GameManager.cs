@@ -685,8 +685,8 @@ public class GameManager : MonoBehaviour {
 				w.Write(experience);
 
 				w.Write(miniGameStands.Length);
-				foreach (MiniGameStand m2 in miniGameStands) {
-					w.Write(m2.playerLevel);
+				foreach (MiniGameStand stand in miniGameStands) {
+					w.Write(stand.playerLevel);
 				}
 
 				w.Write(bits.Length);
