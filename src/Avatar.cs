@@ -72,9 +72,9 @@ public class Avatar : MonoBehaviour {
 		float step = 2*Mathf.PI/avatarJewels;
 		
 		for (int i=0; i<avatarJewels; i++) {
-			GameObject targetIndicator = Instantiate(jewelPrefab, center, Quaternion.identity) as GameObject;
+			GameObject jewelGameObject = Instantiate(jewelPrefab, center, Quaternion.identity) as GameObject;
 			
-			Jewel jewel = targetIndicator.GetComponent<Jewel>();
+			Jewel jewel = jewelGameObject.GetComponent<Jewel>();
 			jewel.ThrowIt(new Vector3(Mathf.Cos(angle), 0 , Mathf.Sin(angle)));
 	
 			angle += step;
