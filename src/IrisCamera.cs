@@ -37,11 +37,11 @@ public class IrisCamera : MonoBehaviour
 	{
 		// Short delay so the first frames after loading run before the opening starts.
 		yield return new WaitForSeconds(0.1f);
-		float timeLeft = 0.0f;
-		while (timeLeft <= this.fadeTime) {
+		float time = 0.0f;
+		while (time <= this.fadeTime) {
 			yield return null;
-			timeLeft += Time.deltaTime;
-			float a = timeLeft / this.fadeTime;
+			time += Time.deltaTime;
+			float a = time / this.fadeTime;
 			if (a > 1.0f)
 				a = 1.0f;
 			this.irisMaterial.SetFloat("_Radius", Mathf.Lerp(this.closed, this.open, a));
@@ -53,11 +53,11 @@ public class IrisCamera : MonoBehaviour
 	
 	IEnumerator DoFadeOutToLevel(int level)
 	{
-		float timeLeft = 0.0f;
-		while (timeLeft <= this.fadeTime) {
+		float time = 0.0f;
+		while (time <= this.fadeTime) {
 			yield return null;
-			timeLeft += Time.deltaTime;
-			float v = timeLeft / this.fadeTime;
+			time += Time.deltaTime;
+			float v = time / this.fadeTime;
 			if (v > 1.0f)
 				v = 1.0f;
 			this.irisMaterial.SetFloat("_Radius", Mathf.Lerp(this.open, this.closed, v));
