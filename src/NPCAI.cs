@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class NPCAI : MonoBehaviour
+public class NPCAI : MonoBehaviour
 {
 	/// <summary>
 	/// One instance per state, shared across transitions, so states keep no per-visit data; timer
