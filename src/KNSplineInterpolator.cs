@@ -117,8 +117,8 @@ public class KNSplineInterpolator : MonoBehaviour {
 		}
 
 		float[] segLengths = lengths[segment];
-		int segLength1 = segLengths.Length;
-		for (int p = 0; p < segLength1; p++) {
+		int pieceCount = segLengths.Length;
+		for (int p = 0; p < pieceCount; p++) {
 			// Exact float compare; only hits at segment starts or after exact subtraction,
 			// otherwise the lerp below handles the point.
 			if (rest == 0) {
@@ -134,7 +134,7 @@ public class KNSplineInterpolator : MonoBehaviour {
 			}
 		}
 		// Reached when rest equals the full segment length, returning the segment's closing point.
-		return points[segment][segLength1];
+		return points[segment][pieceCount];
 	}
  
 	/// <summary>
