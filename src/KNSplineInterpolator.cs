@@ -127,8 +127,7 @@ public class KNSplineInterpolator : MonoBehaviour {
 			else {
 				float len = segLengths[p];
 				if (rest < len) {
-					Vector3 res = Vector3.Lerp(points[segment][p], points[segment][p+1], rest / len);
-					return res;
+					return Vector3.Lerp(points[segment][p], points[segment][p+1], rest / len);
 				}
 				rest -= len;
 			}
